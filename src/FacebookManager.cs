@@ -1,0 +1,8 @@
+using ShmUtils;
+
+public class FacebookManager : Singleton<CharacterControl>
+{
+    void Awake()
+    {
+    }
+}

@@ -1,0 +1,7 @@
+ public class FeatureControl : ShmUtils.Singleton<FeatureControl>
+ {
+     public enum eFeature
+     {
+        RainbowColor = 0
+     }
+ }
