@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-public class AudioManager : ShmUtils.Singleton<AudioManager>
+public class AudioManager : ZalvovexUtils.Singleton<AudioManager>
 {
     [Serializable]
     public class SoundConfig

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ZalvovexUtils;
+using static ZalvovexUtils;
 
 public class BackgroundFader : Singleton<BackgroundFader> {
 

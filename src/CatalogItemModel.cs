@@ -1,5 +1,5 @@
 using GameSparks.Api.Responses;
-using ZalvovexUtils;
+using static ZalvovexUtils;
 using System;
 using UnityEngine;
 using UnityEngine.Purchasing;

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using ZalvovexUtils;
+using static ZalvovexUtils;
 
 /// <summary>
 /// Singleton that drives the ball: landing detection, bounce, shadow placement and tint. The

@@ -1,5 +1,5 @@
 using UnityEngine;
-using ZalvovexUtils;
+using static ZalvovexUtils;
 
 public class CharacterShadowControl : MonoBehaviour
 {

@@ -20,7 +20,7 @@ public class CharacterShopContent : BaseShopContentElement {
 
     public void OnSelectNextItem()
     {
-        ShmUtils.Singleton<AudioManager>.Instance.PlaySound("click");
+        ZalvovexUtils.Singleton<AudioManager>.Instance.PlaySound("click");
         if (!enableSelection || selectedItem == null) {return;}
         int selectedIdx = characterItems.IndexOf(selectedItem);
         if (selectedIdx < characterItems.Count - 1) {
@@ -31,7 +31,7 @@ public class CharacterShopContent : BaseShopContentElement {
 
     public void OnSelectPrevItem() 
     {
-        ShmUtils.Singleton<AudioManager>.Instance.PlaySound("click");
+        ZalvovexUtils.Singleton<AudioManager>.Instance.PlaySound("click");
         if (!enableSelection || selectedItem == null) {return;}
         int selectedIdx = characterItems.IndexOf(selectedItem);
         if (selectedIdx >= 1) {
@@ -48,7 +48,7 @@ public class CharacterShopContent : BaseShopContentElement {
         prevButton.gameObject.SetActive(false);
         // Character items are built once, on first open, and kept hidden until selected.
         if (characterItems.Count == 0){
-            List<CharacterConfiguration.CharacterConfig> characterConfigs = ShmUtils.Singleton<CharacterConfiguration>.Instance.characterConfigs;
+            List<CharacterConfiguration.CharacterConfig> characterConfigs = ZalvovexUtils.Singleton<CharacterConfiguration>.Instance.characterConfigs;
             foreach (CharacterConfiguration.CharacterConfig c in characterConfigs) {
                 CharacterShopItem it = Instantiate(characterShopItem, characterUIContainer);
                 it.transform.localPosition = Vector3.zero;

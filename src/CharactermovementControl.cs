@@ -1,5 +1,5 @@
 using UnityEngine;
-using ZalvovexUtils;
+using static ZalvovexUtils;
 
 /// <summary>
 /// Turns swipes into one-tile steps on the grid and eases the ball toward the target tile.

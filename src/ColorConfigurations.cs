@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using ZalvovexUtils;
+using static ZalvovexUtils;
 
 /// <summary>
 /// Maps tile types to the colours used for the ball and for the block faces.

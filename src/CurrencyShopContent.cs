@@ -10,10 +10,10 @@ public class CurrencyShopContent : BaseShopContentElement {
     
     // Use this for initialization
     private void InitializeItems () {
-        List<CatalogItemModel> currencies = ShmUtils.Singleton<BackendManager>.Instance.catalogManager.GetItemsByType(CatalogItemModel.CatalogItemTypes.coinpack);
-        List<CatalogItemModel> platforms = ShmUtils.Singleton<BackendManager>.Instance.catalogManager.GetItemsByType(CatalogItemModel.CatalogItemTypes.platform);
-        if (!ShmUtils.Singleton<BackendManager>.Instance.playerProfile.adsRemoved) {
-            List<CatalogItemModel> removeAds = ShmUtils.Singleton<BackendManager>.Instance.catalogManager.GetItemsByType(CatalogItemModel.CatalogItemTypes.removead);
+        List<CatalogItemModel> currencies = ZalvovexUtils.Singleton<BackendManager>.Instance.catalogManager.GetItemsByType(CatalogItemModel.CatalogItemTypes.coinpack);
+        List<CatalogItemModel> platforms = ZalvovexUtils.Singleton<BackendManager>.Instance.catalogManager.GetItemsByType(CatalogItemModel.CatalogItemTypes.platform);
+        if (!ZalvovexUtils.Singleton<BackendManager>.Instance.playerProfile.adsRemoved) {
+            List<CatalogItemModel> removeAds = ZalvovexUtils.Singleton<BackendManager>.Instance.catalogManager.GetItemsByType(CatalogItemModel.CatalogItemTypes.removead);
             FillItems(removeAds);
         }
         FillItems(currencies);
@@ -42,8 +42,8 @@ public class CurrencyShopContent : BaseShopContentElement {
 
     private void OnPurchaseSuccess (CatalogItemModel item) {
         if (item.itemType == CatalogItemModel.CatalogItemTypes.removead) {
-            ShmUtils.Singleton<BackendManager>.Instance.playerProfile.RemoveAds();
-            ShmUtils.Singleton<BackendManager>.Instance.SaveProfile();
+            ZalvovexUtils.Singleton<BackendManager>.Instance.playerProfile.RemoveAds();
+            ZalvovexUtils.Singleton<BackendManager>.Instance.SaveProfile();
         }
     }
     protected override  void OnItemSelected()
@@ -67,11 +67,11 @@ public class CurrencyShopContent : BaseShopContentElement {
     {
         // Only selectable while logged in; otherwise an info popup with an OK button only is
         // shown.
-        bool isSelectable = ShmUtils.Singleton<BackendManager>.Instance != null && ShmUtils.Singleton<BackendManager>.Instance.IsLoggedIn;
+        bool isSelectable = ZalvovexUtils.Singleton<BackendManager>.Instance != null && ZalvovexUtils.Singleton<BackendManager>.Instance.IsLoggedIn;
         
         if (!isSelectable)
         {
-            ShmUtils.Singleton<MainMenuPopupControl>.Instance.ShowInfoPopup("Leaderboard", "This is a feature not available!\nPlease check your internet connection", "OK",string.Empty, () => { });
+            ZalvovexUtils.Singleton<MainMenuPopupControl>.Instance.ShowInfoPopup("Leaderboard", "This is a feature not available!\nPlease check your internet connection", "OK",string.Empty, () => { });
         }
         return isSelectable;
     }

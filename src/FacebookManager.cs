@@ -1,4 +1,4 @@
-using ShmUtils;
+using static ZalvovexUtils;
 
 public class FacebookManager : Singleton<CharacterControl>
 {

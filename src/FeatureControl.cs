@@ -1,4 +1,4 @@
- public class FeatureControl : ShmUtils.Singleton<FeatureControl>
+ public class FeatureControl : ZalvovexUtils.Singleton<FeatureControl>
  {
      public enum eFeature
      {

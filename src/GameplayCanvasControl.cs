@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using ZalvovexUtils;
+using static ZalvovexUtils;
 
 [RequireComponent(typeof(CanvasFader))]
 public class GameplayCanvasControl : Singleton<GameplayCanvasControl> {

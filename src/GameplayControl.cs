@@ -1,4 +1,4 @@
-using ZalvovexUtils;
+using static ZalvovexUtils;
 using System;
 using System.Collections;
 using UnityEngine;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ZalvovexUtils;
+using static ZalvovexUtils;
 using UnityEngine;
 
 /// <summary>

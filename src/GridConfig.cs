@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using ZalvovexUtils;
+using static ZalvovexUtils;
 
 /// <summary>
 /// Layout and tuning for one grid stage. blockTypes is row-major, rowCount × columnCount.
@@ -81,7 +81,7 @@ public class GridConfig : MonoBehaviour
 
     public enum eBlockTypes
     {
-        Normal,
+        Color,
         Empty,
         Moving,
 

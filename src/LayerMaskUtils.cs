@@ -22,7 +22,7 @@ public static class LayerMaskUtils
 		return maskIndices;
 	}
 	
-	public static bool ContainsLayer(int layerNum, LayerMask aMask)
+	public static bool ContainsLayer(this int layerNum, LayerMask aMask)
 	{
 		List<int> maskedLayers = GetMaskIndices(aMask);
 		// A layerNum outside 0..31 is never in the list, so it returns false.

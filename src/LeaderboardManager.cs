@@ -62,7 +62,10 @@ public class LeaderbaordManager : AbstractBackendManager, ILeaderboardManager
 
 	public void GetEntriesAroundMe()
     {
-
+        if (currentPlayerLeaderboardData != null && currentPlayerLeaderboardData.Rank.HasValue)
+        {
+            GetEntries((int)Mathf.Max(currentPlayerLeaderboardData.Rank.Value - 50, 0), 100);
+        }
     }
 
     public void SendScore(int score, Action success = null, Action<string> failedCallback = null)

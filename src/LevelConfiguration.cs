@@ -3,7 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class LevelConfiguration : ShmUtils.Singleton<LevelConfiguration>
+public class LevelConfiguration : ZalvovexUtils.Singleton<LevelConfiguration>
 {
 	public List<LevelConfig> levelConfigurations;
 	public List<LevelupRewardConfig> levlupConfig;

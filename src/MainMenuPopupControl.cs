@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 [RequireComponent(typeof(CanvasFader))]
-public class MainMenuPopupControl : ShmUtils.Singleton<MainMenuPopupControl> {
+public class MainMenuPopupControl : ZalvovexUtils.Singleton<MainMenuPopupControl> {
 
     public float popupAnimationTime = 0.6f;
     [Header("PopupBase")]
@@ -160,10 +160,10 @@ public class MainMenuPopupControl : ShmUtils.Singleton<MainMenuPopupControl> {
     {
         // Clears rewards left over from an earlier level-up before new ones are added.
         ClearRewardPanel();
-        ShmUtils.Singleton<AudioManager>.Instance.PlaySound("promotions");
+        ZalvovexUtils.Singleton<AudioManager>.Instance.PlaySound("promotions");
 
-        levelupLevelText.text = ShmUtils.Singleton<BackendManager>.Instance.playerProfile.playerLevel.ToString();
-        LevelConfiguration.LevelupRewardConfig rewardConfig = ShmUtils.Singleton<LevelConfiguration>.Instance.GetRewardConfigByLevel(ShmUtils.Singleton<BackendManager>.Instance.playerProfile.playerLevel);
+        levelupLevelText.text = ZalvovexUtils.Singleton<BackendManager>.Instance.playerProfile.playerLevel.ToString();
+        LevelConfiguration.LevelupRewardConfig rewardConfig = ZalvovexUtils.Singleton<LevelConfiguration>.Instance.GetRewardConfigByLevel(ZalvovexUtils.Singleton<BackendManager>.Instance.playerProfile.playerLevel);
         if (rewardConfig != null)
         {
            foreach (LevelConfiguration.LevelupRewardItem rewardItem in rewardConfig.rewards)
@@ -177,10 +177,10 @@ public class MainMenuPopupControl : ShmUtils.Singleton<MainMenuPopupControl> {
         AddPopupButtonListener(levelupOkButton, () => {
             ClosePopup(okButtonCallback);
             // check for app rate once every 3 level 
-            if (ShmUtils.Singleton<BackendManager>.Instance.playerProfile.playerLevel % 3 == 0 && ShmUtils.Singleton<BackendManager>.Instance.playerProfile.appRated == false)
+            if (ZalvovexUtils.Singleton<BackendManager>.Instance.playerProfile.playerLevel % 3 == 0 && ZalvovexUtils.Singleton<BackendManager>.Instance.playerProfile.appRated == false)
             {
                 ShowRateUsPopup(()=>{
-                    ShmUtils.Singleton<BackendManager>.Instance.RateApp();
+                    ZalvovexUtils.Singleton<BackendManager>.Instance.RateApp();
                 });
             }
             return;
@@ -196,7 +196,7 @@ public class MainMenuPopupControl : ShmUtils.Singleton<MainMenuPopupControl> {
 #region Name Change popup
         public void ShowNameChangepopup(System.Action<string> okButtonCallback = null)
         {
-            nameChangeInput.text =  ShmUtils.Singleton<BackendManager>.Instance.playerProfile.displayName;
+            nameChangeInput.text =  ZalvovexUtils.Singleton<BackendManager>.Instance.playerProfile.displayName;
             AddPopupButtonListener(nameChangeOkButton, () => {
                 ClosePopup(()=>{
                     okButtonCallback?.Invoke(nameChangeInput.text);
@@ -250,7 +250,7 @@ public class MainMenuPopupControl : ShmUtils.Singleton<MainMenuPopupControl> {
     private void AddPopupButtonListener (Button button, System.Action callback) {
         button.onClick.RemoveAllListeners();
         button.onClick.AddListener(() => {
-            ShmUtils.Singleton<AudioManager>.Instance.PlaySound("click");
+            ZalvovexUtils.Singleton<AudioManager>.Instance.PlaySound("click");
             ClosePopup(callback);
         });
 

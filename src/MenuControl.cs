@@ -5,7 +5,7 @@ using UnityEngine;
 /// Owns the menu scene swap: exactly one menu scene is loaded additively at a time, tracked in
 /// selectedScene.
 /// </summary>
-public class MenuControl : ShmUtils.Singleton<MenuControl> {
+public class MenuControl : ZalvovexUtils.Singleton<MenuControl> {
     private SceneManager.Scenes? selectedScene;
     public CanvasGroup loadingLayer, sceneChangeLayer;
     public CanvasFader screenFader;
@@ -19,7 +19,7 @@ public class MenuControl : ShmUtils.Singleton<MenuControl> {
         // Resets the time scale to 1 so a game that was left paused does not freeze menu tweens
         // and coroutines.
         Time.timeScale = 1;
-        if (!ShmUtils.Singleton<BackendManager>.Instance.IsLoggedIn) {
+        if (!ZalvovexUtils.Singleton<BackendManager>.Instance.IsLoggedIn) {
             ShowLoadingScreen();
             StartCoroutine(StartLoggingIn());
         } else {
@@ -31,7 +31,7 @@ public class MenuControl : ShmUtils.Singleton<MenuControl> {
     {
         if (!initializedMusic)
         {
-            ShmUtils.Singleton<AudioManager>.Instance.PlayAmbient(SceneManager.Scenes.MenuCore);
+            ZalvovexUtils.Singleton<AudioManager>.Instance.PlayAmbient(SceneManager.Scenes.MenuCore);
             initializedMusic = true;
         }
     }
@@ -46,7 +46,7 @@ public class MenuControl : ShmUtils.Singleton<MenuControl> {
     private IEnumerator StartMainMenu () {
         // Waits one frame before initializing the header and loading the main menu.
         yield return null;
-        ShmUtils.Singleton<HeaderControl>.Instance.Initialize();
+        ZalvovexUtils.Singleton<HeaderControl>.Instance.Initialize();
         ChangeMenuItem(SceneManager.Scenes.MainMenu, false);
     }
     #endregion
@@ -55,7 +55,7 @@ public class MenuControl : ShmUtils.Singleton<MenuControl> {
     private IEnumerator StartLoggingIn () {
         // Waits one second with the loading screen fully shown before the login call starts.
         yield return new WaitForSeconds (1);
-        ShmUtils.Singleton<BackendManager>.Instance.Login(LoginSuccess, LoginFailed);
+        ZalvovexUtils.Singleton<BackendManager>.Instance.Login(LoginSuccess, LoginFailed);
     }
     #endregion
 
@@ -65,7 +65,7 @@ public class MenuControl : ShmUtils.Singleton<MenuControl> {
     private void LoginSuccess (string userID) {
         HideLoadingScreen(() => {
             InitializeMainMenuMusic();
-            ShmUtils.Singleton<HeaderControl>.Instance.Initialize();
+            ZalvovexUtils.Singleton<HeaderControl>.Instance.Initialize();
             ChangeMenuItem(SceneManager.Scenes.MainMenu, false);
         });
     }
@@ -77,7 +77,7 @@ public class MenuControl : ShmUtils.Singleton<MenuControl> {
         Debug.LogError("Login falied: " + errorMessage);
         HideLoadingScreen(() => {
             InitializeMainMenuMusic();
-            ShmUtils.Singleton<HeaderControl>.Instance.Initialize();
+            ZalvovexUtils.Singleton<HeaderControl>.Instance.Initialize();
             ChangeMenuItem(SceneManager.Scenes.MainMenu, false);
         });
     }
@@ -103,11 +103,11 @@ public class MenuControl : ShmUtils.Singleton<MenuControl> {
             sceneChangeLayer.alpha = 0;
             screenFader.Fade(sceneChangeLayer, CanvasFader.FadeDirection.FadeIn, () => {
                 if (selectedScene.HasValue) {
-                    ShmUtils.Singleton<SceneManager>.Instance.UnLoadSceneAsync(selectedScene.Value, () => {
+                    ZalvovexUtils.Singleton<SceneManager>.Instance.UnLoadSceneAsync(selectedScene.Value, () => {
                         // selectedScene changes only after the unload finishes, so Escape during
                         // the fade still sees the old scene.
                         selectedScene = menuItem;
-                        ShmUtils.Singleton<SceneManager>.Instance.LoadSceneAdditive(menuItem, () => {
+                        ZalvovexUtils.Singleton<SceneManager>.Instance.LoadSceneAdditive(menuItem, () => {
                             screenFader.Fade(sceneChangeLayer, CanvasFader.FadeDirection.FadeOut, () => {
                                 sceneChangeLayer.gameObject.SetActive(false);
                             });
@@ -115,7 +115,7 @@ public class MenuControl : ShmUtils.Singleton<MenuControl> {
                     });
                 } else {
                     selectedScene = menuItem;
-                    ShmUtils.Singleton<SceneManager>.Instance.LoadSceneAdditive(menuItem, () => {
+                    ZalvovexUtils.Singleton<SceneManager>.Instance.LoadSceneAdditive(menuItem, () => {
                         screenFader.Fade(sceneChangeLayer, CanvasFader.FadeDirection.FadeOut, () => {
                             sceneChangeLayer.gameObject.SetActive(false);
                         });
@@ -125,7 +125,7 @@ public class MenuControl : ShmUtils.Singleton<MenuControl> {
             });
         } else {
             selectedScene = menuItem;
-            ShmUtils.Singleton<SceneManager>.Instance.LoadSceneAdditive(menuItem);
+            ZalvovexUtils.Singleton<SceneManager>.Instance.LoadSceneAdditive(menuItem);
         }
     }
 }

@@ -28,32 +28,32 @@ public class ProfileControl : MonoBehaviour {
     {
         // testing
         if (Input.GetKeyDown(KeyCode.Space)) {
-                ShmUtils.Singleton<BackendManager>.Instance.playerProfile.AddXP(100);
-                ShmUtils.Singleton<BackendManager>.Instance.SaveProfile();
+                ZalvovexUtils.Singleton<BackendManager>.Instance.playerProfile.AddXP(100);
+                ZalvovexUtils.Singleton<BackendManager>.Instance.SaveProfile();
             }
     }
 
     public void UpdateLayout () {
-        if (ShmUtils.Singleton<BackendManager>.Instance.playerProfile == null)
+        if (ZalvovexUtils.Singleton<BackendManager>.Instance.playerProfile == null)
         {
             // With no profile yet the labels keep whatever they already showed.
             return;
         }
-        playerName.text = ShmUtils.Singleton<BackendManager>.Instance.playerProfile.displayName;
-        playerLevel.text = ShmUtils.Singleton<BackendManager>.Instance.playerProfile.playerLevel.ToString();
+        playerName.text = ZalvovexUtils.Singleton<BackendManager>.Instance.playerProfile.displayName;
+        playerLevel.text = ZalvovexUtils.Singleton<BackendManager>.Instance.playerProfile.playerLevel.ToString();
 
-        autioButtonimg.sprite = ShmUtils.Singleton<BackendManager>.Instance.playerProfile.audioMuted ? muteAudioSprite : audioSprite;
+        autioButtonimg.sprite = ZalvovexUtils.Singleton<BackendManager>.Instance.playerProfile.audioMuted ? muteAudioSprite : audioSprite;
     }
 
     private void PopulateItem ()
     {
-        List<LevelConfiguration.LevelupRewardConfig> rewardConfigs = ShmUtils.Singleton<LevelConfiguration>.Instance.levlupConfig;
+        List<LevelConfiguration.LevelupRewardConfig> rewardConfigs = ZalvovexUtils.Singleton<LevelConfiguration>.Instance.levlupConfig;
         // Index of the last reward entry the player has reached, or -1 if none. This assumes
         // levlupConfig is sorted by level in ascending order.
         int currentLevel = -1;
         for (int i = 0; i < rewardConfigs.Count; ++i) {
             LevelConfiguration.LevelupRewardConfig c = rewardConfigs[i];
-            if (ShmUtils.Singleton<BackendManager>.Instance.playerProfile.playerLevel >= c.level) {
+            if (ZalvovexUtils.Singleton<BackendManager>.Instance.playerProfile.playerLevel >= c.level) {
                 currentLevel = i;
             }
 
@@ -67,9 +67,9 @@ public class ProfileControl : MonoBehaviour {
             return;
         }
         
-        LevelConfiguration.LevelConfig nextLevelConfig = ShmUtils.Singleton<LevelConfiguration>.Instance.GetLevelConfig(rewardConfigs[nextLevel].level);
+        LevelConfiguration.LevelConfig nextLevelConfig = ZalvovexUtils.Singleton<LevelConfiguration>.Instance.GetLevelConfig(rewardConfigs[nextLevel].level);
         // With 4 reward entries, currentLevel 1 and 50% XP: 0.05*(4/4) + 1/4 + 0.25*0.5 = 0.425.
-        float xpPercent = ShmUtils.Singleton<BackendManager>.Instance.playerProfile.playerXp / (float)nextLevelConfig.requiredXp;
+        float xpPercent = ZalvovexUtils.Singleton<BackendManager>.Instance.playerProfile.playerXp / (float)nextLevelConfig.requiredXp;
         float chunkValuePerItem = (float) 1 / rewardConfigs.Count; 
         float valuePerXp = chunkValuePerItem * xpPercent;
         // 4 / Count is integer division, so the base offset becomes 0 once there are more than 4
@@ -91,25 +91,25 @@ public class ProfileControl : MonoBehaviour {
 
     public void OnMuteButtonPressed()
     {
-        ShmUtils.Singleton<BackendManager>.Instance.playerProfile.SwitchAutioMute();
-        ShmUtils.Singleton<BackendManager>.Instance.SaveProfile();
-        autioButtonimg.sprite = ShmUtils.Singleton<BackendManager>.Instance.playerProfile.audioMuted ? muteAudioSprite : audioSprite;
+        ZalvovexUtils.Singleton<BackendManager>.Instance.playerProfile.SwitchAutioMute();
+        ZalvovexUtils.Singleton<BackendManager>.Instance.SaveProfile();
+        autioButtonimg.sprite = ZalvovexUtils.Singleton<BackendManager>.Instance.playerProfile.audioMuted ? muteAudioSprite : audioSprite;
         
     }
 
     public void OnBackButtonClicked()
     {
-        ShmUtils.Singleton<AudioManager>.Instance.PlaySound("click");
-        ShmUtils.Singleton<MenuControl>.Instance.LoadMenuItem(SceneManager.Scenes.MainMenu);
+        ZalvovexUtils.Singleton<AudioManager>.Instance.PlaySound("click");
+        ZalvovexUtils.Singleton<MenuControl>.Instance.LoadMenuItem(SceneManager.Scenes.MainMenu);
     }
 
     public void OnEditNameButtonClicked()
     {
-        ShmUtils.Singleton<AudioManager>.Instance.PlaySound("click");
-        ShmUtils.Singleton<MainMenuPopupControl>.Instance.ShowNameChangepopup((string newName)=> {
-                    ShmUtils.Singleton<BackendManager>.Instance.playerProfile.ChangeDisplayName(newName);
-                    ShmUtils.Singleton<BackendManager>.Instance.SaveProfile();
-                    playerName.text = ShmUtils.Singleton<BackendManager>.Instance.playerProfile.displayName;
+        ZalvovexUtils.Singleton<AudioManager>.Instance.PlaySound("click");
+        ZalvovexUtils.Singleton<MainMenuPopupControl>.Instance.ShowNameChangepopup((string newName)=> {
+                    ZalvovexUtils.Singleton<BackendManager>.Instance.playerProfile.ChangeDisplayName(newName);
+                    ZalvovexUtils.Singleton<BackendManager>.Instance.SaveProfile();
+                    playerName.text = ZalvovexUtils.Singleton<BackendManager>.Instance.playerProfile.displayName;
                 });
         
     }

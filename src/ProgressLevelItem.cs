@@ -14,7 +14,7 @@ public class ProgressLevelItem : MonoBehaviour {
         levelText.text = config.level.ToString();
         // A level counts as reached when the player's level is at least the config level; only
         // unreached levels get the dimmed text colour.
-        levelToggle.isOn = ShmUtils.Singleton<BackendManager>.Instance.playerProfile.playerLevel >= config.level;
+        levelToggle.isOn = ZalvovexUtils.Singleton<BackendManager>.Instance.playerProfile.playerLevel >= config.level;
         if (!levelToggle.isOn) {
             levelText.color = offTextColor;
         }

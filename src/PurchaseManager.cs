@@ -1,9 +1,9 @@
 using System.Collections.Generic;
-using ShmUtils;
+using static ZalvovexUtils;
 using UnityEngine;
 using UnityEngine.Purchasing;
 
-public class PurchaseManager : ShmUtils.Singleton<PurchaseManager>, IStoreListener
+public class PurchaseManager : ZalvovexUtils.Singleton<PurchaseManager>, IStoreListener
 {
     public delegate void OnPurchaseFinishedHandler(PurchaseEventArgs result);
     public event OnPurchaseFinishedHandler PurchaseFinished;

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using ZalvovexUtils;
+using static ZalvovexUtils;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -56,8 +56,8 @@ public static class SaveManager
                 });
 
                 if(header == null || header.saveVersion <= backendSaveVersion ||
-                    header.gameplayVersion.Major < ShmUtils.Singleton<BackendManager>.Instance.gameVersion.Major || 
-                    header.gameplayVersion.Minor < ShmUtils.Singleton<BackendManager>.Instance.gameVersion.Minor)
+                    header.gameplayVersion.Major < ZalvovexUtils.Singleton<BackendManager>.Instance.gameVersion.Major || 
+                    header.gameplayVersion.Minor < ZalvovexUtils.Singleton<BackendManager>.Instance.gameVersion.Minor)
                 {
                     return null;
                 }
@@ -78,7 +78,7 @@ public static class SaveManager
             playerData.saveVersion++;
         }
         var binaryFormatter = new BinaryFormatter();
-        var header = new PlayerSaveHeader(playerData.saveVersion, ShmUtils.Singleton<BackendManager>.Instance.gameVersion);
+        var header = new PlayerSaveHeader(playerData.saveVersion, ZalvovexUtils.Singleton<BackendManager>.Instance.gameVersion);
 
         var saveVersionHeader = new Header("saveVersion", header.saveVersion);
         var versionHeader = new Header("gameplayVersion", header.gameplayVersion);

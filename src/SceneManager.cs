@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 
-public class SceneManager : ShmUtils.Singleton<SceneManager> {
+public class SceneManager : ZalvovexUtils.Singleton<SceneManager> {
 	
 	public enum Scenes
 	{

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ZalvovexUtils;
+using static ZalvovexUtils;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using ZalvovexUtils;
+using static ZalvovexUtils;
 using GameSparks.Core;
 
 

@@ -13,8 +13,8 @@ public class UpgradeShopContent : BaseShopContentElement {
     private void InitializeItems () {
         
         // Power-ups come first, then upgrades; each kind uses its own prefab.
-        var descriptors = ShmUtils.Singleton<CatalogItemConfiguration>.Instance.GetCatalogItemDescriptor(CatalogItemModel.CatalogItemTypes.powerup);
-        descriptors.AddRange(ShmUtils.Singleton<CatalogItemConfiguration>.Instance.GetCatalogItemDescriptor(CatalogItemModel.CatalogItemTypes.upgrade));
+        var descriptors = ZalvovexUtils.Singleton<CatalogItemConfiguration>.Instance.GetCatalogItemDescriptor(CatalogItemModel.CatalogItemTypes.powerup);
+        descriptors.AddRange(ZalvovexUtils.Singleton<CatalogItemConfiguration>.Instance.GetCatalogItemDescriptor(CatalogItemModel.CatalogItemTypes.upgrade));
 
         for (int i = 0; i < descriptors.Count; i++) {
             ICatalogItemDescriptor c = descriptors[i];

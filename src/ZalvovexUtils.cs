@@ -8,6 +8,7 @@ public class ZalvovexUtils
 {
     public static void OpenURL(string url)
     {
+        Application.OpenURL(url);
     }
 
     public static void Quit()
