@@ -164,12 +164,14 @@ public class CurrencyShopItem : MonoBehaviour
     }
 
     /// <summary>
-    /// Every finished event is handled as a success for this item, whatever the event arguments
-    /// say.
+    /// Every item hears each finished purchase; only the item whose product was bought handles it.
     /// </summary>
     private void OnPurchaseFinishedHandler(PurchaseEventArgs result)
     {
-        OnPuchaseSuccess();
+        if (result.purchasedProduct.definition.id == itemModel.GetItemPlatformId())
+        {
+            OnPuchaseSuccess();
+        }
     }
 
     /// <summary>
