@@ -47,7 +47,7 @@ public class CanvasFader : MonoBehaviour
         }
     }
 
-    public void Fade(CanvasGroup canvas, FadeDirection direction, Action callback)
+    public void Fade(CanvasGroup canvas, FadeDirection direction, Action callback = null)
     {
         TargetCanvas = canvas;
         FDirection = direction;

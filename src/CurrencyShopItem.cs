@@ -75,6 +75,7 @@ public class CurrencyShopItem : MonoBehaviour
             if (PurchaseManager.Instance != null)
             {
                 PurchaseManager.Instance.PurchaseFinished += OnPurchaseFinishedHandler;
+                PurchaseManager.Instance.PurchaseFailed += OnPurchaseFailedHandler;
             }
         }
     }
@@ -86,6 +87,7 @@ public class CurrencyShopItem : MonoBehaviour
             if (PurchaseManager.Instance != null)
             {
                 PurchaseManager.Instance.PurchaseFinished -= OnPurchaseFinishedHandler;
+                PurchaseManager.Instance.PurchaseFailed -= OnPurchaseFailedHandler;
             }
         }
     }
@@ -171,6 +173,14 @@ public class CurrencyShopItem : MonoBehaviour
         if (result.purchasedProduct.definition.id == itemModel.GetItemPlatformId())
         {
             OnPuchaseSuccess();
+        }
+    }
+
+    private void OnPurchaseFailedHandler(string productId, PurchaseFailureReason failureReason)
+    {
+        if (productId == itemModel.GetItemPlatformId())
+        {
+            OnPuchaseFailed(failureReason.ToString());
         }
     }
 
