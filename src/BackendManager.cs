@@ -167,7 +167,11 @@ public class BackendManager : ZalvovexUtils.Singleton<BackendManager>
             if (!profileManager.playerProfile.isInitialized)
             {
                 profileManager.playerProfile.InitDefaultPlayerData();
+                SaveProfile();
             }
+
+            CatalogItemConfiguration.Instance.upgradeItemConfigs.ForEach(m => m.InitializeFromBackend(m.itemId));
+            CatalogItemConfiguration.Instance.powerupConfigs.ForEach(m => m.InitializeFromBackend(m.itemId));
 
             ZalvovexUtils.Singleton<AudioManager>.Instance.SetMute(playerProfile.audioMuted);
 

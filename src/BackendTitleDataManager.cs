@@ -49,6 +49,7 @@ public class BackendTitleDataManager : AbstractBackendManager, ITitleDataManager
 
     public override void Init()
     {
+        FetchOnlineData();
     }
 
     public override void FetchOnlineData()

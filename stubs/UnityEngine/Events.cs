@@ -8,7 +8,6 @@ using System.Runtime.ExceptionServices;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     // A listener set up as in a scene file: method by name on target, with an optional fixed argument.
     [Serializable]
@@ -20,9 +19,10 @@ namespace UnityEngine.Events
     }
 
     [Serializable]
-    public abstract class UnityEventBase
+    public class UnityEvent
     {
         [SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+        [NonSerialized] List<UnityAction> calls;
 
         // Stand-in only: what the inspector would store in the scene.
         public void AddPersistentListener(Object target, string methodName, object argument = null)
@@ -30,82 +30,50 @@ namespace UnityEngine.Events
             m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
         }
 
-        public abstract void RemoveAllListeners();
+        public void AddListener(UnityAction call) => (calls ?? (calls = new List<UnityAction>())).Add(call);
 
-        protected void InvokePersistent(bool hasValue, object value)
+        // Removes runtime listeners only, as in Unity.
+        public void RemoveAllListeners() => calls?.Clear();
+
+        public void Invoke()
         {
             foreach (var call in m_PersistentCalls.ToArray())
             {
-                if (call.target == null)
-                    continue;
-                var arg = call.argument ?? (hasValue ? value : null);
-                var method = Find(call.target.GetType(), call.methodName, arg != null ? 1 : 0) ?? Find(call.target.GetType(), call.methodName, 0);
-                if (method == null)
-                {
-                    Debug.LogWarning("UnityEvent: no method " + call.methodName + " on " + call.target.GetType().Name);
-                    continue;
-                }
-                var parameters = method.GetParameters();
-                try
-                {
-                    method.Invoke(call.target, parameters.Length == 0 ? null : new[] { Convert(arg, parameters[0].ParameterType) });
-                }
-                catch (TargetInvocationException e)
-                {
-                    ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-                }
+                if (call.target != null)
+                    InvokePersistent(call);
             }
+            foreach (var call in calls?.ToArray() ?? new UnityAction[0])
+                call();
         }
 
-        static MethodInfo Find(Type type, string name, int count)
+        static void InvokePersistent(PersistentCall call)
         {
-            for (; type != null; type = type.BaseType)
+            MethodInfo method = null;
+            for (var type = call.target.GetType(); type != null && method == null; type = type.BaseType)
             {
-                var method = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == count);
-                if (method != null)
-                    return method;
+                method = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly)
+                    .FirstOrDefault(m => m.Name == call.methodName && m.GetParameters().Length == (call.argument == null ? 0 : 1));
             }
-            return null;
+            if (method == null)
+            {
+                Debug.LogWarning("UnityEvent: no method " + call.methodName + " on " + call.target.GetType().Name);
+                return;
+            }
+            try
+            {
+                method.Invoke(call.target, call.argument == null ? null : new[] { Convert(call.argument, method.GetParameters()[0].ParameterType) });
+            }
+            catch (TargetInvocationException e)
+            {
+                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+            }
         }
 
         static object Convert(object arg, Type type)
         {
-            if (arg == null || type.IsInstanceOfType(arg))
+            if (type.IsInstanceOfType(arg))
                 return arg;
             return type.IsEnum ? Enum.ToObject(type, System.Convert.ToInt64(arg)) : System.Convert.ChangeType(arg, type);
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent : UnityEventBase
-    {
-        [NonSerialized] List<UnityAction> calls;
-
-        public void AddListener(UnityAction call) => (calls ?? (calls = new List<UnityAction>())).Add(call);
-        public override void RemoveAllListeners() => calls?.Clear();
-
-        public void Invoke()
-        {
-            InvokePersistent(false, null);
-            foreach (var call in calls?.ToArray() ?? new UnityAction[0])
-                call();
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0> : UnityEventBase
-    {
-        [NonSerialized] List<UnityAction<T0>> calls;
-
-        public void AddListener(UnityAction<T0> call) => (calls ?? (calls = new List<UnityAction<T0>>())).Add(call);
-        public override void RemoveAllListeners() => calls?.Clear();
-
-        public void Invoke(T0 arg0)
-        {
-            InvokePersistent(true, arg0);
-            foreach (var call in calls?.ToArray() ?? new UnityAction<T0>[0])
-                call(arg0);
         }
     }
 }
