@@ -94,6 +94,7 @@ public static class ShopScenes
         {
             c.shopItemPrefab = UpgradeItem("upgradeItem", s, holder);
             c.powerUpItemPrefab = UpgradeItem("powerUpItem", s, holder);
+            UnityEngine.Object.DestroyImmediate(c.powerUpItemPrefab.chanceText.gameObject);
         });
         var currencies = Element<CurrencyShopContent>("currencyShop", content, s, c =>
         {

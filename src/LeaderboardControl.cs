@@ -123,6 +123,11 @@ public class LeaderboardControl : MonoBehaviour
             CreateLeaderboardEntry(entry);
         }
 
+        if (BackendManager.Instance.leaderboardManager.currentPlayerLeaderboardData != null)
+        {
+            ownLeaderboardEntry.Initialize(BackendManager.Instance.leaderboardManager.currentPlayerLeaderboardData);
+        }
+
         UpdateNavButtons();
     }
 
