@@ -62,13 +62,14 @@ public static class Host
             switch (c)
             {
                 case Text x: sb.Append($" text \"{E(x.text)}\" colour {C(x.color)}"); break;
-                case Image x: sb.Append($" image colour {C(x.color)} fill {F(x.fillAmount)}"); break;
+                case Image x: sb.Append($" image colour {C(x.color)} fill {F(x.fillAmount)}").Append(x.sprite != null ? " sprite " + x.sprite.name : ""); break;
                 case CanvasGroup x: sb.Append($" alpha {F(x.alpha)}"); break;
                 case Button x: sb.Append(x.interactable ? " button" : " button (not interactable)"); break;
                 case Toggle x: sb.Append($" toggle {(x.isOn ? "on" : "off")}"); break;
                 case Slider x: sb.Append($" slider {F(x.value)}"); break;
                 case InputField x: sb.Append($" input \"{E(x.text)}\""); break;
-                case Renderer x: sb.Append(" material").Append(string.Concat(x.material.colors.Select(kv => $" {kv.Key} {C(kv.Value)}"))); break;
+                case Renderer x when x.material.colors.Count > 0: sb.Append(" material").Append(string.Concat(x.material.colors.Select(kv => $" {kv.Key} {C(kv.Value)}"))); break;
+                case AudioSource x when x.mute: sb.Append(" muted"); break;
             }
         }
         sb.AppendLine();
@@ -86,7 +87,7 @@ public static class Host
             return true;
         }
         var button = ActiveObjects().Where(g => g.name == name).Select(g => g.GetComponent<Button>())
-            .Where(b => b != null && b.enabled && b.interactable).Skip(n - 1).FirstOrDefault();
+            .Where(b => b != null && b.enabled && b.interactable && !Hidden(b.transform)).Skip(n - 1).FirstOrDefault();
         if (button == null)
             return false;
         Click(button.transform.position);
@@ -152,6 +153,9 @@ public static class Host
                     stack.Push(t.GetChild(i));
         }
     }
+
+    // Under a CanvasGroup that is fully transparent or not interactable: the player cannot click it.
+    static bool Hidden(Transform t) => t != null && (t.GetComponent<CanvasGroup>() is CanvasGroup g && g != null && (g.alpha == 0 || !g.interactable) || Hidden(t.parent));
 
     static string Path(GameObject go) => go.transform.parent == null ? go.name : Path(go.transform.parent.gameObject) + "/" + go.name;
 

@@ -78,9 +78,9 @@ public static class ShopScenes
             icons[i].transform.SetParent(images[i].transform, false);
             images[i].color = i == 0 ? tabs.selectedColor : Color.white;
             icons[i].color = i == 0 ? Color.white : tabs.selectedColor;
-            OnClick(images[i].gameObject.AddComponent<Button>(), tabs, "OnSelectButtonClick", i);
+            OnClick(images[i].gameObject.AddComponent<Button>(), tabs, nameof(ShopControl.OnSelectButtonClick), i);
         }
-        Btn("backButton", canvas.transform, tabs, "OnBackButtonClicked");
+        Btn("backButton", canvas.transform, tabs, nameof(ShopControl.OnBackButtonClicked));
 
         var characters = Element<CharacterShopContent>("characterShop", content, s, c =>
         {
@@ -88,8 +88,8 @@ public static class ShopScenes
             c.characterWorldContainer = worldContainer.transform;
             c.characterShopItem = CharacterItem(s["characterItem"], holder);
         });
-        OnClick(characters.nextButton, characters, "OnSelectNextItem");
-        OnClick(characters.prevButton, characters, "OnSelectPrevItem");
+        OnClick(characters.nextButton, characters, nameof(CharacterShopContent.OnSelectNextItem));
+        OnClick(characters.prevButton, characters, nameof(CharacterShopContent.OnSelectPrevItem));
         var upgrades = Element<UpgradeShopContent>("upgradeShop", content, s, c =>
         {
             c.shopItemPrefab = UpgradeItem("upgradeItem", s, holder);
@@ -101,7 +101,7 @@ public static class ShopScenes
             c.shopItemPrefab = Make<CurrencyShopItem>(Go("currencyItem", holder), s["currencyItem"], i =>
             {
                 i.canvasGroup = i.gameObject.AddComponent<CanvasGroup>();
-                i.buyButton = Btn("buyButton", i.transform, i, "OnBuyButtonClicked");
+                i.buyButton = Btn("buyButton", i.transform, i, nameof(CurrencyShopItem.OnBuyButtonClicked));
                 i.itemPrice = Ui<Text>("itemPrice", i.buyButton.transform);
             });
         });
@@ -123,20 +123,20 @@ public static class ShopScenes
     static CharacterShopItem CharacterItem(JToken s, Transform holder) => Make<CharacterShopItem>(Go("characterShopItem", holder), s, c =>
     {
         c.buttonPanel = Ui<CanvasGroup>("buttonPanel", c.transform);
-        c.characterBuyButton = Btn("characterBuyButton", c.buttonPanel.transform, c, "OnCharacterBuyButtonClick");
+        c.characterBuyButton = Btn("characterBuyButton", c.buttonPanel.transform, c, nameof(CharacterShopItem.OnCharacterBuyButtonClick));
         c.characterPrice = Ui<Text>("characterPrice", c.characterBuyButton.transform);
-        c.characterSelectButton = Btn("characterSelectButton", c.buttonPanel.transform, c, "OnCharacterSelectButtonClick");
+        c.characterSelectButton = Btn("characterSelectButton", c.buttonPanel.transform, c, nameof(CharacterShopItem.OnCharacterSelectButtonClick));
         c.lockedPanel = Ui<CanvasGroup>("lockedPanel", c.transform);
         c.unlockLevelText = Ui<Text>("unlockLevelText", c.lockedPanel.transform);
-        Btn("unlockButton", c.lockedPanel.transform, c, "OnUnlockButtonPressed");
+        Btn("unlockButton", c.lockedPanel.transform, c, nameof(CharacterShopItem.OnUnlockButtonPressed));
     });
 
     static UpgradeShopItem UpgradeItem(string name, JToken s, Transform holder) => Make<UpgradeShopItem>(Go(name, holder), s[name], c =>
     {
         c.canvasGroup = c.gameObject.AddComponent<CanvasGroup>();
-        c.buyButton = Btn("buyButton", c.transform, c, "OnUpgradeButtonClicked");
+        c.buyButton = Btn("buyButton", c.transform, c, nameof(UpgradeShopItem.OnUpgradeButtonClicked));
         c.itemPrice = Ui<Text>("itemPrice", c.buyButton.transform);
-        Btn("infoButton", c.transform, c, "OnInfoButtonClicked");
+        Btn("infoButton", c.transform, c, nameof(UpgradeShopItem.OnInfoButtonClicked));
     });
 
     static void Leaderboard()
@@ -150,10 +150,10 @@ public static class ShopScenes
             c.firstTrheeElement = new[] { "first", "second", "third" }.Select(n => Add<LeaderboardElement>(Go(n, podium.transform))).ToList();
             c.ownLeaderboardEntry = Add<LeaderboardElement>(Go("ownLeaderboardEntry", root.transform));
         });
-        OnClick(board.nextButton, board, "OnNextButtonClicked");
-        OnClick(board.prevButton, board, "OnPrevButtonClicked");
-        OnClick(board.goToMyLeagueButton, board, "OnGoToMyLeagueClicked");
-        Btn("backButton", root.transform, board, "OnBackButtonClicked");
+        OnClick(board.nextButton, board, nameof(LeaderboardControl.OnNextButtonClicked));
+        OnClick(board.prevButton, board, nameof(LeaderboardControl.OnPrevButtonClicked));
+        OnClick(board.goToMyLeagueButton, board, nameof(LeaderboardControl.OnGoToMyLeagueClicked));
+        Btn("backButton", root.transform, board, nameof(LeaderboardControl.OnBackButtonClicked));
         Activate(root);
     }
 
@@ -165,10 +165,10 @@ public static class ShopScenes
         var profile = Make<ProfileControl>(root, null, c =>
         {
             c.levelItem = Make<ProgressLevelItem>(Go("levelItem", holder), s["levelItem"], l => l.rewardItem = Add<LevelUpResultItem>(Go("rewardItem", holder)));
-            c.autioButtonimg = Btn("muteButton", root.transform, c, "OnMuteButtonPressed").GetComponent<Image>();
+            c.autioButtonimg = Btn("muteButton", root.transform, c, nameof(ProfileControl.OnMuteButtonPressed)).GetComponent<Image>();
         });
-        Btn("editNameButton", root.transform, profile, "OnEditNameButtonClicked");
-        Btn("backButton", root.transform, profile, "OnBackButtonClicked");
+        Btn("editNameButton", root.transform, profile, nameof(ProfileControl.OnEditNameButtonClicked));
+        Btn("backButton", root.transform, profile, nameof(ProfileControl.OnBackButtonClicked));
         Activate(root);
     }
 }
