@@ -1,14 +1,9 @@
-// Stand-in for Unity's UnityEngine.Random (seedable with InitState).
+// Stand-in for Unity's UnityEngine.Random (plain System.Random).
 namespace UnityEngine
 {
     public static class Random
     {
-        static System.Random rnd = new System.Random();
-
-        public static void InitState(int seed)
-        {
-            rnd = new System.Random(seed);
-        }
+        static readonly System.Random rnd = new System.Random();
 
         public static float value => (float)rnd.NextDouble();
 
