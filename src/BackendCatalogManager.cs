@@ -16,6 +16,7 @@ public class BackendCatalogManager : AbstractBackendManager, ICatalogManager
     #region Get catalog
     private void OnListVirtualGoods(ListVirtualGoodsResponse response)
     {
+        catalogItems.Clear();
         foreach(var item in response.VirtualGoods)
         {
             catalogItems.Add(new CatalogItemModel(item));

@@ -96,6 +96,8 @@ public class BackendManager : ZalvovexUtils.Singleton<BackendManager>
     public void InitializeIAP()
     {
         //register all purchase callbacks from backend
+        PurchaseManager.Instance.PurchaseFailed -= OnPurchaseFailedHandler;
+        PurchaseManager.Instance.PurchaseFinished -= OnPurchaseFinishedHandler;
         PurchaseManager.Instance.PurchaseFailed += OnPurchaseFailedHandler;
         PurchaseManager.Instance.PurchaseFinished += OnPurchaseFinishedHandler;
 

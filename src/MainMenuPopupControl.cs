@@ -181,6 +181,8 @@ public class MainMenuPopupControl : ZalvovexUtils.Singleton<MainMenuPopupControl
             {
                 ShowRateUsPopup(()=>{
                     ZalvovexUtils.Singleton<BackendManager>.Instance.RateApp();
+                    ZalvovexUtils.Singleton<BackendManager>.Instance.playerProfile.SetAppRated();
+                    ZalvovexUtils.Singleton<BackendManager>.Instance.SaveProfile();
                 });
             }
             return;

@@ -1,6 +1,7 @@
 // Jobs 1-4: start-up, login and profile, main menu, Google Play sign-in.
 using GooglePlayGames;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using Xunit;
 
 public class MenuTests
@@ -64,6 +65,8 @@ public class MenuTests
         Assert.False(Play.Shown("levelupPanel"));
         Assert.True(Play.Shown("ratePanel"));
         Assert.Equal(0, PlayerPrefs.GetInt("showLevelUpPopupOnStart"));
+        Play.Tap("rateOkButton", 2);
+        Assert.True((bool)Play.Me()["profile"]["appRated"]);
     }
 
     [Theory]
@@ -86,5 +89,11 @@ public class MenuTests
         Assert.Equal(signInFails ? null : "g10000000001", (string)Play.Me()["googleId"]);
         Assert.Equal(signInFails, Play.Shown("googleLoginPanel"));
         Assert.False(Play.Shown("loggingInPanel"));
+        Play.Tap("shopButton", 3);
+        Play.Tap("currencyButton", 2);
+        Assert.Equal(7, Play.Texts("itemName").Length);
+        StandInBilling.ApproveNextPurchase();
+        Play.Tap("buyButton", 2, 7);
+        Assert.Equal(11, (long)Play.Me()["profile"]["diamonds"]);
     }
 }
