@@ -164,13 +164,16 @@ public class AudioManager : ZalvovexUtils.Singleton<AudioManager>
     {
         if (audioSource != null)
         {
+            // A new fade replaces one still running on the same source, so a fade-out that ends
+            // later cannot stop the source faded in since.
+            LeanTween.cancel(audioSource.gameObject);
             if (modeIN)
             {
                 audioSource.volume = 0;
                 audioSource.Play();
             }
 
-            LeanTween.value(gameObject, modeIN ? 0 : audioSource.volume, modeIN ? fadeInTargetVolume : 0, audioFadeOutTime)
+            LeanTween.value(audioSource.gameObject, modeIN ? 0 : audioSource.volume, modeIN ? fadeInTargetVolume : 0, audioFadeOutTime)
                 .setOnComplete(() =>
                 {
                     if (!modeIN)

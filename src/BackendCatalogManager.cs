@@ -68,7 +68,7 @@ public class BackendCatalogManager : AbstractBackendManager, ICatalogManager
     {
         // Set before sending, so the startup wait cannot finish before the response arrives.
         IsFetching = true;
-        BackendRequestManager.SendRequest(new ListVirtualGoodsRequest(), OnListVirtualGoods);
+        BackendRequestManager.SendRequest(new ListVirtualGoodsRequest(), OnListVirtualGoods, response => IsFetching = false);
     }
 
     /// <summary>

@@ -153,6 +153,13 @@ public class BackendManager : ZalvovexUtils.Singleton<BackendManager>
 
         InitializeBackendManager(() =>
         {
+            // Without a profile from the backend the game plays from the local save, as after a failed login.
+            if (playerProfile == null)
+            {
+                LoginFailedHandler("Account details failed", callback);
+                return;
+            }
+
             var profile = SaveManager.LoadProfile(playerProfile.saveVersion);
 
             if (profile == null)

@@ -20,8 +20,7 @@ public class BackendProfileManager : AbstractBackendManager, IProfileManager
 
     public override void FetchOnlineData()
     {
-        // IsFetching is cleared only when the account details response arrives; no failure handler
-        // is passed here.
+        // IsFetching is cleared when the account details response arrives or the request fails.
         IsFetching = true;
 
         AccountDetailsRequest request = new AccountDetailsRequest();
@@ -30,7 +29,8 @@ public class BackendProfileManager : AbstractBackendManager, IProfileManager
 			 (AccountDetailsResponse obj) =>
 			 {
 				OnGSRequestSuccess(obj);
-			 });
+			 },
+			 response => IsFetching = false);
     }
 
     /// <summary>

@@ -29,11 +29,12 @@ public class BackendTitleDataManager : AbstractBackendManager, ITitleDataManager
 
     private void OnFetchOnlineData(LogEventResponse response)
     {
-        // A missing TitleData block returns early, leaving IsFetching true.
+        // A missing TitleData block returns early with nothing stored.
         GSData titleData = response.ScriptData.GetData<GSData>("TitleData");
 
         if (titleData == null)
         {
+            IsFetching = false;
             return;
         }
 
@@ -59,7 +60,7 @@ public class BackendTitleDataManager : AbstractBackendManager, ITitleDataManager
         var request = new LogEventRequest()
 						.SetEventKey("GET_ALL_TITLE_DATA");
         
-		BackendRequestManager.SendRequest<LogEventRequest, LogEventResponse>(request, OnFetchOnlineData);
+		BackendRequestManager.SendRequest<LogEventRequest, LogEventResponse>(request, OnFetchOnlineData, response => IsFetching = false);
     }
 
     public PropertySet GetPropertySet(string key)

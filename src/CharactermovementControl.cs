@@ -141,11 +141,11 @@ public class CharactermovementControl
                     targetIndex.y -= 1;
                     break;
             }
-            // x is checked against columnCount and y against rowCount. An out-of-grid step keeps
-            // the ball on its current tile and leaves the index unchanged.
-            if (targetIndex.x > GridControl.Instance.selectedGridConfig.columnCount - 1 ||
+            // x (the row) is checked against rowCount and y (the column) against columnCount. An
+            // out-of-grid step keeps the ball on its current tile and leaves the index unchanged.
+            if (targetIndex.x > GridControl.Instance.selectedGridConfig.rowCount - 1 ||
             targetIndex.x < 0 ||
-            targetIndex.y > GridControl.Instance.selectedGridConfig.rowCount - 1 ||
+            targetIndex.y > GridControl.Instance.selectedGridConfig.columnCount - 1 ||
             targetIndex.y < 0)
             {
                 movementTarget = currentBlockPos;

@@ -141,8 +141,9 @@ public class CoinControl : MonoBehaviour
 
     private void CollectCoin()
     {
-        // Guards against repeated trigger hits while the collect animation is running.
-        if (this.isCollected)
+        // Guards against repeated trigger hits while the collect animation is running, and against
+        // touches during the scale-in or the final shrink.
+        if (this.isCollected || !this.canCollect)
         {
             return;
         }

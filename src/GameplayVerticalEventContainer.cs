@@ -27,7 +27,7 @@ public class GameplayVerticalEventContainer : MonoBehaviour {
       instance.transform.localPosition = itemPos + Vector2.left * 80;
       instance.Initialize(this, itemEvent);
       
-      instance.MoveToPosition(instance.transform.localPosition, true);
+      instance.MoveToPosition(itemPos, true);
       
       items.Add(instance);
    }
@@ -49,6 +49,11 @@ public class GameplayVerticalEventContainer : MonoBehaviour {
       if (selectedItem != null) {
          selectedItem.DestroyItem();
          items.Remove(selectedItem);
+      }
+
+      if (items.Count == 0) {
+         selectedItem = null;
+         return;
       }
 
       for (int i = 0; i < items.Count; i++) {

@@ -830,6 +830,7 @@ public class GridControl : ZalvovexUtils.Singleton<GridControl>
     public void ClearBlock()
     {
         grid.Clear();
+        movingBlocks.Clear();
 
         for (int i = 0; i < container.childCount; i++)
         {

@@ -213,7 +213,7 @@ public class MainMenuControl : ZalvovexUtils.Singleton<MainMenuControl>
         AudioManager.Instance.PlaySound("click");
         // Sets the flag that lets the shop hint appear when the menu is next started.
         showShopPopup = true;
-        if (BackendManager.Instance.playerProfile.tutorialFinished)
+        if (BackendManager.Instance.playerProfile != null && BackendManager.Instance.playerProfile.tutorialFinished)
             SceneManager.Instance.LoadScene(SceneManager.Scenes.Gameplay, null, true, true);
         else
             SceneManager.Instance.LoadScene(SceneManager.Scenes.Tutorial, null, true, true);

@@ -26,11 +26,13 @@ public class ProfileControl : MonoBehaviour {
     }
     public void Update()
     {
-        // testing
+        // testing, in the editor only
+#if UNITY_EDITOR
         if (Input.GetKeyDown(KeyCode.Space)) {
                 ZalvovexUtils.Singleton<BackendManager>.Instance.playerProfile.AddXP(100);
                 ZalvovexUtils.Singleton<BackendManager>.Instance.SaveProfile();
             }
+#endif
     }
 
     public void UpdateLayout () {
@@ -53,7 +55,7 @@ public class ProfileControl : MonoBehaviour {
         int currentLevel = -1;
         for (int i = 0; i < rewardConfigs.Count; ++i) {
             LevelConfiguration.LevelupRewardConfig c = rewardConfigs[i];
-            if (ZalvovexUtils.Singleton<BackendManager>.Instance.playerProfile.playerLevel >= c.level) {
+            if (ZalvovexUtils.Singleton<BackendManager>.Instance.playerProfile != null && ZalvovexUtils.Singleton<BackendManager>.Instance.playerProfile.playerLevel >= c.level) {
                 currentLevel = i;
             }
 
@@ -69,7 +71,7 @@ public class ProfileControl : MonoBehaviour {
         
         LevelConfiguration.LevelConfig nextLevelConfig = ZalvovexUtils.Singleton<LevelConfiguration>.Instance.GetLevelConfig(rewardConfigs[nextLevel].level);
         // With 4 reward entries, currentLevel 1 and 50% XP: 0.05*(4/4) + 1/4 + 0.25*0.5 = 0.425.
-        float xpPercent = ZalvovexUtils.Singleton<BackendManager>.Instance.playerProfile.playerXp / (float)nextLevelConfig.requiredXp;
+        float xpPercent = (ZalvovexUtils.Singleton<BackendManager>.Instance.playerProfile == null ? 0 : ZalvovexUtils.Singleton<BackendManager>.Instance.playerProfile.playerXp) / (float)nextLevelConfig.requiredXp;
         float chunkValuePerItem = (float) 1 / rewardConfigs.Count; 
         float valuePerXp = chunkValuePerItem * xpPercent;
         // 4 / Count is integer division, so the base offset becomes 0 once there are more than 4

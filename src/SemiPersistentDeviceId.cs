@@ -46,6 +46,10 @@ public class SemiPersistentDeviceId
 
 	private static void SaveDeviceId(string deviceId)
 	{
+		// File mode reads the preloaded ID, so a new ID is kept there too.
+		if (UseDeviceIdFromFile)
+			preloadedUserId = deviceId;
+
 		// Null or empty deletes the key rather than storing an empty string.
 		if (deviceId != null && deviceId.Length > 0)
 		{
@@ -93,8 +97,9 @@ public class SemiPersistentDeviceId
 		WWW www = new WWW(wwwConfigFilePath);
 		yield return www;
 
-		var configItems = www.text.Split('\n');
+		var configItems = www.text.Split('\r', '\n');
 		// The ID is the first line of the file.
 		preloadedUserId = (configItems.Length > 0) ? configItems[0] : string.Empty;
+		www.Dispose();
 	}
 }

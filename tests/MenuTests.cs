@@ -1,4 +1,6 @@
 // Jobs 1-4: start-up, login and profile, main menu, Google Play sign-in.
+using System;
+using GameSparks.Api.Responses;
 using GooglePlayGames;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -41,6 +43,29 @@ public class MenuTests
         var pack = BackendManager.Instance.catalogManager.GetItemsById("coinpack_small");
         Assert.True(pack.isOwned);
         Assert.Equal(2u, pack.ownedItemCount);
+
+        // The requests after the login fail: the wait ends and the game plays from the local save.
+        Play.Start(again: true, seconds: 0);
+        new OfflineAfterLogin();
+        try
+        {
+            Host.Wait(6);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GAMESPARKS_OFFLINE", null);
+        }
+        Assert.False(BackendManager.Instance.IsLoggedIn);
+        Assert.Equal("999", Play.Text("coinPanelText"));
+    }
+
+    class OfflineAfterLogin : AbstractBackendManager
+    {
+        public override void OnGSRequestSuccess<T>(T response)
+        {
+            if (response is AuthenticationResponse)
+                Environment.SetEnvironmentVariable("GAMESPARKS_OFFLINE", "1");
+        }
     }
 
     [Fact]

@@ -13,6 +13,8 @@ public class RoundTests
         Play.Tap("gameplayButton", 6);
         Play.Tap("cancelButton");
         Assert.True(Play.Until(() => Play.Text("countDownText") == "3", 5));
+        Host.Wait(1);
+        Assert.Contains("eventItem(Clone) (90, 0, 0)", Host.Look("eventContainer"));
         Assert.True(Play.Until(() => Play.State == States.NORMAL, 5));
         var colour = ((ColorGameplayEvent)GameplayEventControl.Instance.currentEvent).colorConfig.tileType;
         Play.Bounce(steer: false);
@@ -23,6 +25,20 @@ public class RoundTests
         Assert.NotEqual(BaseBlockControl.eTileTypes.None, Play.Block(0, 1).currentTileType);
         Host.Wait(2);
         Assert.True(int.Parse(Play.Text("scoreText")) >= 10);
+
+        // On a layout of three rows and two columns a step right of the last column leaves the grid,
+        // so the ball stays on its column.
+        GridControl.Instance.selectedGridConfig.rowCount = 3;
+        Play.Bounce(columns: 1);
+        Assert.Equal(1, CharacterControl.Instance.transform.position.x, 1);
+
+        // A coin touched while it still rises into view is not collected.
+        var round = GameplayControl.Instance;
+        round.DropCoin();
+        Host.Wait(0.7f);
+        CharacterControl.Instance.transform.position = round.spawnedCoinInstnce.transform.position;
+        Host.Wait(1.1f);
+        Assert.Equal(0, round.collectedCoins);
     }
 
     [Fact]

@@ -33,6 +33,10 @@ public class ServiceTests
         Assert.False(Source("menuAmbient").isPlaying);
         Assert.True(Source("gameplayAmbient").isPlaying);
         Assert.Equal(0.5f, Source("gameplayAmbient").volume, 2);
+        // The round after the tutorial loads the same ambient again before its fade-out has ended.
+        Play.Tap("cancelButton", 6);
+        Assert.True(Source("gameplayAmbient").isPlaying);
+        Assert.Equal(0.5f, Source("gameplayAmbient").volume, 2);
     }
 
     [Fact]
@@ -72,6 +76,8 @@ public class ServiceTests
         SemiPersistentDeviceId.UseDeviceIdFromFile = true;
         try
         {
+            // Read before the config has loaded: the same new ID each time.
+            Assert.Equal(SemiPersistentDeviceId.DeviceId, SemiPersistentDeviceId.DeviceId);
             Host.Wait(6);
         }
         finally

@@ -101,6 +101,9 @@ public class ShopTests
         var look = Host.Look();
         Assert.Contains("[slider]: 0.06", look);
         Assert.Single(Play.Texts("levelText"), "1");
+        Host.Key("Space");
+        Host.Wait(1);
+        Assert.Equal(50, Play.Profile.playerXp);
         Play.Tap("editNameButton", 2);
         Assert.True(Host.Type("nameChangeInput", "Tester"));
         Play.Tap("nameChangeOkButton", 2);

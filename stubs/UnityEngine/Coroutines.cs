@@ -44,7 +44,7 @@ namespace UnityEngine
         public bool isDone { get; internal set; }
     }
 
-    public sealed class WWW
+    public sealed class WWW : IDisposable
     {
         public WWW(string url)
         {
@@ -52,5 +52,9 @@ namespace UnityEngine
         }
 
         public string text { get; }
+
+        public void Dispose()
+        {
+        }
     }
 }
