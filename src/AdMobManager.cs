@@ -18,6 +18,8 @@ public class AdMobManager : ZalvovexUtils.Singleton<AdMobManager> {
     /// <param name="adLoadedCallback"></param>
     public void RequestInterstitial (Action adLoadedCallback = null) {
         string adId = "YOUR_ADMOB_INTERSTITIAL_UNIT_ID";
+        if (interstitial != null)
+            interstitial.Destroy();
         interstitial = new InterstitialAd(adId);
         this.interstitial.OnAdLoaded += (object sender, EventArgs args) => { HandleOnAdLoaded (sender, args, adLoadedCallback); };
         this.interstitial.OnAdClosed += (object sender, EventArgs args) => { HandleOnAdClosed (sender, args); };

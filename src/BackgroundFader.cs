@@ -14,6 +14,8 @@ public class BackgroundFader : Singleton<BackgroundFader> {
     public void Fade(Sprite targetSprite) {
         // The target goes into the shader's second texture while _Blend runs 0 to 1 over fadeTime.
         backgroundRenderer.material.SetTexture("_FadeInTex", targetSprite.texture);
+        // A fade still running is dropped, so its completion cannot reset this one.
+        LeanTween.cancel(gameObject);
 
         LeanTween.value(gameObject, 0, 1, fadeTime).setEase(LeanTweenType.easeOutCubic).setOnUpdate((float val) => {
             backgroundRenderer.material.SetFloat("_Blend", val);

@@ -124,9 +124,10 @@ public class BaseBlockControl : MonoBehaviour
 
     private void StartDestroyAnimation()
     {
-        // Stops the spawn and change coroutines so they cannot resize the block while it is being
-        // destroyed.
+        // Stops the spawn and change coroutines and their tweens so they cannot resize the block
+        // while it is being destroyed.
         this.StopAllCoroutines();
+        LeanTween.cancel(this.gameObject);
         this.StartCoroutine(this.DestroyAnimation());
     }
 
@@ -136,7 +137,7 @@ public class BaseBlockControl : MonoBehaviour
     {
         // Ignoring time scale keeps the spawn animation running while gameplay time is paused or
         // slowed.
-        LeanTween.scale(this.gameObject, Vector3.one, spawnScaleTime).setEase(LeanTweenType.easeOutSine).setIgnoreTimeScale(true);
+        LeanTween.scale(this.gameObject, this.originalScale, spawnScaleTime).setEase(LeanTweenType.easeOutSine).setIgnoreTimeScale(true);
         LeanTween.move(this.gameObject, targetPosition, spawnMovementTime).setEase(this.spawnAnimationCurve).setIgnoreTimeScale(true);
 
         yield return new WaitForSeconds(spawnMovementTime);

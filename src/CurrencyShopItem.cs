@@ -13,6 +13,8 @@ public class CurrencyShopItem : MonoBehaviour
     private CatalogItemModel itemModel;
     private Action<CatalogItemModel> purchaseSuccess;
     private Action<CatalogItemModel> purchaseFailed;
+    // Where a show still running leaves the item, so a show started meanwhile does not take the offset spot as home.
+    private Vector3? showTarget;
 
     public Text itemName;
     public Text itemPrice;
@@ -121,9 +123,10 @@ public class CurrencyShopItem : MonoBehaviour
         yield return null;
         yield return new WaitForSecondsRealtime(delay);
 
-        Vector3 originalTransform = transform.position;
-        transform.position += Vector3.right * 50;
-        LeanTween.move(gameObject, originalTransform, animationTime).setEase(animationCurve).setIgnoreTimeScale(true);
+        Vector3 originalTransform = showTarget ?? transform.position;
+        showTarget = originalTransform;
+        transform.position = originalTransform + Vector3.right * 50;
+        LeanTween.move(gameObject, originalTransform, animationTime).setEase(animationCurve).setIgnoreTimeScale(true).setOnComplete(() => showTarget = null);
         LeanTween.value(gameObject, 0, 1, animationTime).setEase(LeanTweenType.easeInCubic).
             setOnUpdate(val =>
             {

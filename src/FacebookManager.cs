@@ -1,6 +1,6 @@
 using static ZalvovexUtils;
 
-public class FacebookManager : Singleton<CharacterControl>
+public class FacebookManager : Singleton<FacebookManager>
 {
     void Awake()
     {

@@ -233,6 +233,7 @@ public class GameplayCanvasControl : Singleton<GameplayCanvasControl> {
     /// </summary>
     private void OnGridConfigChange(BaseGameplayEvent gameplayEvent) {
         gridChangeEvent = gameplayEvent;
+        gridChangeCountDown = 0;
         
         StartGridChange();
 
@@ -302,9 +303,13 @@ public class GameplayCanvasControl : Singleton<GameplayCanvasControl> {
     // Pause Commands
 
     public void ShowPausePopup(Action closeCallback, Action restartCallback, Action quitCallback) {
-        // Only Close waits for the button slide-out before running its callback; the other buttons
-        // start fading right away.
-        AddPopupButtonListener(closeButton, () => StartCoroutine(HidePauseButtons(closeCallback)));
+        // Only Close waits for the button slide-out before the popup fades and its callback runs;
+        // the other buttons start fading right away.
+        closeButton.onClick.RemoveAllListeners();
+        closeButton.onClick.AddListener(() => {
+            Singleton<AudioManager>.Instance.PlaySound("click");
+            StartCoroutine(HidePauseButtons(() => ClosePopup(closeCallback)));
+        });
         AddPopupButtonListener(restartButton, restartCallback);
         AddPopupButtonListener(mainMenuButton, quitCallback);
 

@@ -234,9 +234,7 @@ public class GameplayEventControl : Singleton<GameplayEventControl>
     /// </summary>
     public void SetNextTutorialEvent()
     {
-        // The bound is recomputed each pass while Count grows, so this loop adds fewer than the
-        // shortfall. With length 3 and 1 queued it adds one event, not two.
-        for (int i = 0; i < this.eventQueueLength - this.gameplayEvents.Count; i++)
+        for (int i = this.gameplayEvents.Count; i < this.eventQueueLength; i++)
         {
             this.GenerateEvent(false);
         }
@@ -262,7 +260,7 @@ public class GameplayEventControl : Singleton<GameplayEventControl>
 
     public void SetNextEvent()
     {
-        for (int i = 0; i < this.eventQueueLength - this.gameplayEvents.Count; i++)
+        for (int i = this.gameplayEvents.Count; i < this.eventQueueLength; i++)
         {
             this.GenerateEvent(true);
         }

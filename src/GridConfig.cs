@@ -29,13 +29,13 @@ public class GridConfig : MonoBehaviour
     public Color pillarBackColor2;
     void Awake()
     {
-        // Weights for the same tile type are summed and cast to int, so a fractional weight such
-        // as 0.5 counts as 0.
+        // Weights for the same tile type are summed in hundredths, so a fractional weight such as
+        // 0.5 keeps its share.
         foreach (var item in validBlockTypes)
         {
             if (!storedWeightList.ContainsKey(item.tileType))
                 storedWeightList.Add(item.tileType, 0);
-            storedWeightList[item.tileType] += (int)item.weight;
+            storedWeightList[item.tileType] += Mathf.RoundToInt(item.weight * 100);
         }
     }
 

@@ -656,7 +656,8 @@ public class GridControl : ZalvovexUtils.Singleton<GridControl>
     IEnumerator InitializeNewBlocks(Action callback = null)
     {
         int layerIndex = 0;
-        foreach (var layer in grid)
+        // A copy, since a new layout selected meanwhile replaces the entries of grid.
+        foreach (var layer in grid.ToList())
         {
             for (int i = 0; i < layer.GetLength(0); i++)
             {

@@ -174,8 +174,7 @@ public class HeaderControl : ZalvovexUtils.Singleton<HeaderControl>
     public void RefreshCurrency(Text currencyText, long vaue)
     {
         long currentValue = 0;
-        // A non-numeric text leaves the colour unchanged, but the Parse below still expects the
-        // text to be a number.
+        // A non-numeric text leaves the colour unchanged and the count starts from 0.
         if (long.TryParse(currencyText.text, out currentValue))
         {
             currencyText.color = currentValue > vaue ? negativeChangeColor : positiveChangeColor;
@@ -184,7 +183,7 @@ public class HeaderControl : ZalvovexUtils.Singleton<HeaderControl>
         // Any earlier count on the same text is cancelled so two tweens do not write to it at
         // once.
         LeanTween.cancel(currencyText.gameObject);
-        LeanTween.value(currencyText.gameObject, long.Parse(currencyText.text), vaue, currencyAnimationTime)
+        LeanTween.value(currencyText.gameObject, currentValue, vaue, currencyAnimationTime)
             .setEase(LeanTweenType.easeOutSine)
             .setOnUpdate((float val) =>
             {

@@ -62,7 +62,7 @@ public class LeaderboardControl : MonoBehaviour
         goToMyLeagueButton.interactable = false;
         // Centres a 100-entry window on the player, for example rank 230 fetches from 180; it is
         // clamped at 0 for the top ranks.
-        int safeRank = (int)Mathf.Max(BackendManager.Instance.leaderboardManager.currentPlayerLeaderboardData.Rank.Value - 50, 0);
+        int safeRank = (int)Mathf.Max(BackendManager.Instance.leaderboardManager.currentPlayerLeaderboardData.Rank.GetValueOrDefault() - 50, 0);
         BackendManager.Instance.leaderboardManager.GetEntries(safeRank, 100, OnLeaderboardSuccess, OnLeaderboardFailed);
     }
 

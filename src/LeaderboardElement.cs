@@ -19,8 +19,8 @@ public class LeaderboardElement : MonoBehaviour
     }
 
     /// <summary>
-    /// A null entry hides the row's texts instead of showing blanks; a missing rank or score shows
-    /// "?".
+    /// A null entry hides the row's texts instead of showing blanks, and a later entry shows them
+    /// again; a missing rank or score shows "?".
     /// </summary>
     public void Initialize(LeaderboardData leaderboardData)
     {
@@ -33,9 +33,12 @@ public class LeaderboardElement : MonoBehaviour
         // Some layouts have no position text, so it is optional here.
         if (positionText != null)
         {
+            positionText.gameObject.SetActive(true);
             positionText.text = leaderboardData.Rank.HasValue ? leaderboardData.Rank.Value.ToString() : "?";
         }
 
+        nameText.gameObject.SetActive(true);
+        pointText.gameObject.SetActive(true);
         nameText.text = leaderboardData.UserName;
         pointText.text = leaderboardData.Score.HasValue ? leaderboardData.Score.Value.ToString() : "?";
     }

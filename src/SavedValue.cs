@@ -205,7 +205,7 @@ public class SavedValue
 		
 		public override string ToString()
 		{
-			return value.ToString();
+			return value;
 		}
 	}
 }

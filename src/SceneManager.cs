@@ -103,7 +103,7 @@ public class SceneManager : ZalvovexUtils.Singleton<SceneManager> {
         GC.Collect();
         yield return Resources.UnloadUnusedAssets();
 
-        if (screenFader != null && autoFade) {
+        if (screenFader != null && autoFadeIn) {
 			screenFader.Fade (canvasGroup, CanvasFader.FadeDirection.FadeOut);
 			yield return new WaitForSecondsRealtime (screenFader.FadeTime);
 		}

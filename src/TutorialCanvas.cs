@@ -273,6 +273,7 @@ public class TutorialCanvas : ZalvovexUtils.Singleton<TutorialCanvas>
     private void OnGridConfigChange(BaseGameplayEvent gameplayEvent)
     {
         gridChangeEvent = gameplayEvent;
+        gridChangeCountDown = 0;
         StartGridChange();
         var nextConfig = Singleton<GridControl>.Instance.nextGridConfig;
         if (nextConfig != null)

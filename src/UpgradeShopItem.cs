@@ -9,6 +9,8 @@ using UnityEngine.UI;
 public class UpgradeShopItem : MonoBehaviour
 {
     private ICatalogItemDescriptor itemDescriptor;
+    // Where a show still running leaves the item, so a show started meanwhile does not take the offset spot as home.
+    private Vector3? showTarget;
 
     public Text itemName;
     public Text itemPrice;
@@ -56,9 +58,10 @@ public class UpgradeShopItem : MonoBehaviour
 		yield return null;
         yield return new WaitForSecondsRealtime(delay);
 
-        Vector3 originalTransform = transform.position;
-        transform.position += Vector3.right * 50;
-        LeanTween.move(gameObject, originalTransform, animationTime).setEase(animationCurve).setIgnoreTimeScale(true);
+        Vector3 originalTransform = showTarget ?? transform.position;
+        showTarget = originalTransform;
+        transform.position = originalTransform + Vector3.right * 50;
+        LeanTween.move(gameObject, originalTransform, animationTime).setEase(animationCurve).setIgnoreTimeScale(true).setOnComplete(() => showTarget = null);
         LeanTween.value(gameObject, 0, 1, animationTime).setEase(LeanTweenType.easeInCubic).
             setOnUpdate(val =>
             {

@@ -24,7 +24,7 @@ public class ZalvovexUtils
     {
         for (int i = 0; i < items.Count; i++)
         {
-            int rnd = i + (int)(UnityEngine.Random.value * (items.Count - i));
+            int rnd = UnityEngine.Random.Range(i, items.Count);
             T temp = items[rnd];
             items[rnd] = items[i];
             items[i] = temp;
@@ -93,7 +93,8 @@ public class ZalvovexUtils
 
         private void RemoveCurrentObject()
         {
-            T t = FindObjectByPostfix(gameObject.name);
+            // Only this object's own entry goes; a rejected duplicate of the same name has none.
+            T t = gameObject.GetComponent<T>();
 
             if (t != null)
             {

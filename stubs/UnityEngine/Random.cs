@@ -5,8 +5,6 @@ namespace UnityEngine
     {
         static readonly System.Random rnd = new System.Random();
 
-        public static float value => (float)rnd.NextDouble();
-
         public static int Range(int minInclusive, int maxExclusive)
         {
             return maxExclusive > minInclusive ? rnd.Next(minInclusive, maxExclusive) : minInclusive;
