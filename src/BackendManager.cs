@@ -153,7 +153,8 @@ public class BackendManager : ZalvovexUtils.Singleton<BackendManager>
 
         InitializeBackendManager(() =>
         {
-            // Without a profile from the backend the game plays from the local save, as after a failed login.
+            // Without a profile from the backend the game plays from the local save, as after a
+            // failed login.
             if (playerProfile == null)
             {
                 LoginFailedHandler("Account details failed", callback);

@@ -13,7 +13,8 @@ public class CurrencyShopItem : MonoBehaviour
     private CatalogItemModel itemModel;
     private Action<CatalogItemModel> purchaseSuccess;
     private Action<CatalogItemModel> purchaseFailed;
-    // Where a show still running leaves the item, so a show started meanwhile does not take the offset spot as home.
+    // Where a show still running leaves the item, so a show started meanwhile does not take the
+    // offset spot as home.
     private Vector3? showTarget;
 
     public Text itemName;

@@ -9,7 +9,8 @@ using UnityEngine.UI;
 public class UpgradeShopItem : MonoBehaviour
 {
     private ICatalogItemDescriptor itemDescriptor;
-    // Where a show still running leaves the item, so a show started meanwhile does not take the offset spot as home.
+    // Where a show still running leaves the item, so a show started meanwhile does not take the
+    // offset spot as home.
     private Vector3? showTarget;
 
     public Text itemName;
