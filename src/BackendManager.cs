@@ -68,7 +68,7 @@ public class BackendManager : ZalvovexUtils.Singleton<BackendManager>
         UserID = string.Empty;
 
         //Last login type
-        lastLoginType = (eLoginTypes)(PlayerPrefs.HasKey("LAST_LOGIN_TYPE") ? PlayerPrefs.GetInt("LAST_LOGIN_TYPE") : 0);
+        lastLoginType = (eLoginTypes)(PlayerPrefs.HasKey(Constants.LAST_LOGIN_TYPE) ? PlayerPrefs.GetInt(Constants.LAST_LOGIN_TYPE) : 0);
 
         //Create Managers
         loginManager = new BackendLoginManager();
@@ -149,7 +149,7 @@ public class BackendManager : ZalvovexUtils.Singleton<BackendManager>
     {
         UserID = userId;
 
-        PlayerPrefs.SetInt("LAST_LOGIN_TYPE", (int)lastLoginType);
+        PlayerPrefs.SetInt(Constants.LAST_LOGIN_TYPE, (int)lastLoginType);
 
         InitializeBackendManager(() =>
         {

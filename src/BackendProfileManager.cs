@@ -43,8 +43,8 @@ public class BackendProfileManager : AbstractBackendManager, IProfileManager
             var gsData = new GSRequestData(profileData);
 
 			var request = new LogEventRequest()
-							.SetEventKey("PROFILE_UPDATE")
-							.SetEventAttribute("updateData", gsData);
+							.SetEventKey(Constants.UPDATE_PLAYER_PRIVATE_DATA_EVENT_KEY)
+							.SetEventAttribute(Constants.UPDATE_PLAYER_PRIVATE_DATA_EVENT_ATTR_KEY, gsData);
 
 			BackendRequestManager.SendRequest<LogEventRequest, LogEventResponse>(request);
         }

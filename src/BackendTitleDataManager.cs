@@ -30,7 +30,7 @@ public class BackendTitleDataManager : AbstractBackendManager, ITitleDataManager
     private void OnFetchOnlineData(LogEventResponse response)
     {
         // A missing TitleData block returns early with nothing stored.
-        GSData titleData = response.ScriptData.GetData<GSData>("TitleData");
+        GSData titleData = response.ScriptData.GetData<GSData>(Constants.TITLE_DATA_KEY);
 
         if (titleData == null)
         {
@@ -58,7 +58,7 @@ public class BackendTitleDataManager : AbstractBackendManager, ITitleDataManager
         IsFetching = true;
 
         var request = new LogEventRequest()
-						.SetEventKey("GET_ALL_TITLE_DATA");
+						.SetEventKey(Constants.GET_ALL_TITLE_DATA_EVENT_KEY);
         
 		BackendRequestManager.SendRequest<LogEventRequest, LogEventResponse>(request, OnFetchOnlineData, response => IsFetching = false);
     }

@@ -91,7 +91,7 @@ public class GameplayControl : Singleton<GameplayControl>
     {
         if (BackendManager.Instance == null || BackendManager.Instance.playerProfile == null)
         {
-            this.InitCharacter("character_sphere");
+            this.InitCharacter(PlayerProfileData.DEFAULT_CHARACTER_ID);
         }
         else
         {
@@ -138,7 +138,7 @@ public class GameplayControl : Singleton<GameplayControl>
         // recursion never ends.
         if (characterConfigById == null)
         {
-            this.InitCharacter("character_sphere");
+            this.InitCharacter(PlayerProfileData.DEFAULT_CHARACTER_ID);
             return;
         }
         GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(characterConfigById.characterPrefab, this.characterContainer);
