@@ -54,7 +54,7 @@ public static class BackendRequestManager
             else
             {
                 // With no callback, the first failure is kept in error so it can be checked later.
-                error = response as GSTypedResponse;
+                error = response;
             }
         }
     }

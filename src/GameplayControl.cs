@@ -102,7 +102,7 @@ public class GameplayControl : Singleton<GameplayControl>
         GameplayCanvasControl.Instance.InitEventContainer();
         // The round starts only when the countdown finishes; StartGame then activates the first
         // event.
-        GameplayCanvasControl.Instance.StartCountDown(new Action(this.StartGame));
+        GameplayCanvasControl.Instance.StartCountDown(this.StartGame);
 
         // Tints the character in the colour of the first queued event, so it matches before the
         // countdown ends.
@@ -120,7 +120,7 @@ public class GameplayControl : Singleton<GameplayControl>
     {
         AdMobManager.Instance.ClearCallbacks();
         // Loads an interstitial one loss before CheckGameplayAdAvailable shows it at 5 losses.
-        if ((UnityEngine.Object)BackendManager.Instance != (UnityEngine.Object)null && BackendManager.Instance.playerProfile != null && !BackendManager.Instance.playerProfile.adsRemoved && BackendManager.Instance.playerProfile.loseCounter >= 4)
+        if (BackendManager.Instance != null && BackendManager.Instance.playerProfile != null && !BackendManager.Instance.playerProfile.adsRemoved && BackendManager.Instance.playerProfile.loseCounter >= 4)
         {
             AdMobManager.Instance.RequestInterstitial(null);
         }
@@ -141,7 +141,7 @@ public class GameplayControl : Singleton<GameplayControl>
             this.InitCharacter(PlayerProfileData.DEFAULT_CHARACTER_ID);
             return;
         }
-        GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(characterConfigById.characterPrefab, this.characterContainer);
+        GameObject gameObject = Instantiate(characterConfigById.characterPrefab, this.characterContainer);
         gameObject.transform.localPosition = Vector3.zero;
         FollowCamera.Instance.cameraTarget = gameObject.transform;
     }
@@ -250,7 +250,7 @@ public class GameplayControl : Singleton<GameplayControl>
 
     public void PauseGame()
     {
-        GameplayCanvasControl.Instance.ShowPausePopup(new Action(this.ResumeGame), new Action(this.RestartGame), new Action(this.QuitGame));
+        GameplayCanvasControl.Instance.ShowPausePopup(this.ResumeGame, this.RestartGame, this.QuitGame);
         this.ChangeGameplayPauseState(true);
     }
 
@@ -328,7 +328,7 @@ public class GameplayControl : Singleton<GameplayControl>
     public void DropCoin()
     {
         Vector3 randomBlockPosition = GridControl.Instance.GetRandomBlockPosition();
-        this.spawnedCoinInstnce = UnityEngine.Object.Instantiate<CoinControl>(this.coinPrefab, GridControl.Instance.container);
+        this.spawnedCoinInstnce = Instantiate(this.coinPrefab, GridControl.Instance.container);
         this.spawnedCoinInstnce.transform.localPosition = randomBlockPosition;
         // The coin-drop event is removed and the next one starts without a replacement being
         // generated.
@@ -339,7 +339,7 @@ public class GameplayControl : Singleton<GameplayControl>
     {
         if (this.spawnedCoinInstnce != null)
         {
-            UnityEngine.Object.Destroy(this.spawnedCoinInstnce.gameObject);
+            Destroy(this.spawnedCoinInstnce.gameObject);
             this.spawnedCoinInstnce = null;
         }
         if (isCollected)

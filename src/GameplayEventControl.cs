@@ -87,7 +87,7 @@ public class GameplayEventControl : Singleton<GameplayEventControl>
     public void Initialize()
     {
         this.rnd = new System.Random();
-        GameplayControl.Instance.OnScoreChangedEvent += new GameplayControl.OnScoreChangedEventHandler(this.OnScoreChangedHandler);
+        GameplayControl.Instance.OnScoreChangedEvent += this.OnScoreChangedHandler;
         this.InitCustomEventChances();
         for (int i = 0; i < this.eventQueueLength; i++)
         {
@@ -98,7 +98,7 @@ public class GameplayEventControl : Singleton<GameplayEventControl>
     public void InitializeTutorial()
     {
         this.rnd = new System.Random();
-        TutorialControl.Instance.OnScoreChangedEvent += new TutorialControl.OnScoreChangedEventHandler(this.OnScoreChangedHandler);
+        TutorialControl.Instance.OnScoreChangedEvent += this.OnScoreChangedHandler;
         this.InitCustomEventChances();
         for (int i = 0; i < this.eventQueueLength; i++)
         {
@@ -134,7 +134,7 @@ public class GameplayEventControl : Singleton<GameplayEventControl>
         {
             // An upgrade entry of the same type is merged rather than added again; two upgrades of
             // one type would still leave two entries.
-            GameplayEventControl.CustomEventConfig customEventConfig = this.customEventChances.FirstOrDefault((GameplayEventControl.CustomEventConfig m) => m.eventType == current2.eventType);
+            GameplayEventControl.CustomEventConfig customEventConfig = this.customEventChances.FirstOrDefault(m => m.eventType == current2.eventType);
             if (customEventConfig != null)
             {
                 customEventConfig.eventChance += current2.eventChance;
@@ -144,7 +144,7 @@ public class GameplayEventControl : Singleton<GameplayEventControl>
                 this.customEventChances.Add(new GameplayEventControl.CustomEventConfig(current2.eventType, current2.eventChance));
             }
         }
-        this.customEventChances = this.customEventChances.OrderBy((GameplayEventControl.CustomEventConfig m) => m.eventChance).ToList<GameplayEventControl.CustomEventConfig>();
+        this.customEventChances = this.customEventChances.OrderBy(m => m.eventChance).ToList();
     }
 
     /// <summary>
@@ -302,7 +302,7 @@ public class GameplayEventControl : Singleton<GameplayEventControl>
         // A grid change takes priority over every random roll, but only when none is already
         // queued. Otherwise the counter keeps growing until the queued change is consumed.
         if (this.lastCheckPlayerScore >= GridControl.Instance.selectedGridConfig.nextConfigLimit 
-            && !this.gameplayEvents.Any((BaseGameplayEvent m) => m is GridConfigGameplayEvent))
+            && !this.gameplayEvents.Any(m => m is GridConfigGameplayEvent))
         {
             this.lastCheckPlayerScore = 0;
 
@@ -321,7 +321,7 @@ public class GameplayEventControl : Singleton<GameplayEventControl>
                 {
                     // A type already waiting in the queue is skipped, so each special type appears
                     // at most once in it.
-                    bool isContains = this.gameplayEvents.Any((BaseGameplayEvent m) => m.eventType == current.eventType);
+                    bool isContains = this.gameplayEvents.Any(m => m.eventType == current.eventType);
                     if (!isContains)
                     {
                         // No second coin drop while a coin is still on the grid.

@@ -138,7 +138,7 @@ public class ResultPopupControl : MonoBehaviour
 
         yield return new WaitForSecondsRealtime(openAnimationTime);
 
-        LeanTween.value(scoreText.gameObject, (float)currentScore, Singleton<GameplayControl>.Instance.score, scoreCountAnimationTime).setIgnoreTimeScale(true).setOnUpdate((float val) => {
+        LeanTween.value(scoreText.gameObject, currentScore, Singleton<GameplayControl>.Instance.score, scoreCountAnimationTime).setIgnoreTimeScale(true).setOnUpdate((float val) => {
             currentScore = (int)val;
             scoreText.text = currentScore.ToString();
         });
@@ -174,7 +174,7 @@ public class ResultPopupControl : MonoBehaviour
             xpPanel.alpha = val;
         });
 
-        LeanTween.value(xpText.gameObject, 0, (float)Singleton<GameplayControl>.Instance.collectedXP, xpCountAnimationTime).setIgnoreTimeScale(true).setOnUpdate((float val) => {
+        LeanTween.value(xpText.gameObject, 0, Singleton<GameplayControl>.Instance.collectedXP, xpCountAnimationTime).setIgnoreTimeScale(true).setOnUpdate((float val) => {
             xpText.text = ((int)val).ToString();
         });
 
@@ -205,7 +205,7 @@ public class ResultPopupControl : MonoBehaviour
             coinPanel.alpha = val;
         });
 
-        LeanTween.value(coinText.gameObject, 0, (float)Singleton<GameplayControl>.Instance.coinSum, coinCountAnimationTime).setIgnoreTimeScale(true).setOnUpdate((float val) => {
+        LeanTween.value(coinText.gameObject, 0, Singleton<GameplayControl>.Instance.coinSum, coinCountAnimationTime).setIgnoreTimeScale(true).setOnUpdate((float val) => {
             coinText.text = ((int)val).ToString();
         });
 

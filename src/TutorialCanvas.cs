@@ -107,7 +107,7 @@ public class TutorialCanvas : ZalvovexUtils.Singleton<TutorialCanvas>
         LeanTween.cancel(scoreText.gameObject);
         // int.Parse throws if the label holds anything but an integer. CeilToInt rounds up, so the
         // last frame shows the exact target.
-        LeanTween.value(scoreText.gameObject, (float)int.Parse(scoreText.text), score, scoreAnimationTime).setEase(LeanTweenType.easeOutCubic).setOnUpdate((float val) => {
+        LeanTween.value(scoreText.gameObject, int.Parse(scoreText.text), score, scoreAnimationTime).setEase(LeanTweenType.easeOutCubic).setOnUpdate((float val) => {
             scoreText.text = Mathf.CeilToInt(val).ToString();
         });
 
