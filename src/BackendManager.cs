@@ -125,17 +125,17 @@ public class BackendManager : ZalvovexUtils.Singleton<BackendManager>
 
     private void OnPurchaseFinishedHandler(PurchaseEventArgs result)
     {
-        var recipt = string.Empty;
         var purchaseData = string.Empty;
-        PurchaseManager.Instance.ValidateRecipt(result.purchasedProduct.receipt, out recipt, out purchaseData);
+        var signature = string.Empty;
+        PurchaseManager.Instance.ValidateRecipt(result.purchasedProduct.receipt, out purchaseData, out signature);
 
-        if (string.IsNullOrEmpty(recipt) || string.IsNullOrEmpty(purchaseData))
+        if (string.IsNullOrEmpty(purchaseData) || string.IsNullOrEmpty(signature))
         {
             Debug.LogError("Invalid purchase: " + result.purchasedProduct.definition.id);
             return;
         }
 
-        catalogManager.BuyPlatformItem(result.purchasedProduct.definition.id, recipt, purchaseData);
+        catalogManager.BuyPlatformItem(result.purchasedProduct.definition.id, purchaseData, signature);
     }
 
     private void OnPurchaseFailedHandler(string productId, PurchaseFailureReason failureReason)

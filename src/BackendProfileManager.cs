@@ -26,9 +26,9 @@ public class BackendProfileManager : AbstractBackendManager, IProfileManager
         AccountDetailsRequest request = new AccountDetailsRequest();
         BackendRequestManager.SendRequest<AccountDetailsRequest, AccountDetailsResponse>
 			(request,
-			 (AccountDetailsResponse obj) =>
+			 (AccountDetailsResponse response) =>
 			 {
-				OnGSRequestSuccess(obj);
+				OnGSRequestSuccess(response);
 			 },
 			 response => IsFetching = false);
     }

@@ -141,9 +141,9 @@ public class GameplayControl : Singleton<GameplayControl>
             this.InitCharacter(PlayerProfileData.DEFAULT_CHARACTER_ID);
             return;
         }
-        GameObject gameObject = Instantiate(characterConfigById.characterPrefab, this.characterContainer);
-        gameObject.transform.localPosition = Vector3.zero;
-        FollowCamera.Instance.cameraTarget = gameObject.transform;
+        GameObject character = Instantiate(characterConfigById.characterPrefab, this.characterContainer);
+        character.transform.localPosition = Vector3.zero;
+        FollowCamera.Instance.cameraTarget = character.transform;
     }
 
     public void StartGame()

@@ -116,10 +116,10 @@ public class GameplayEventControl : Singleton<GameplayEventControl>
         this.customEventChances = new List<GameplayEventControl.CustomEventConfig>();
         if (BackendManager.Instance != null && BackendManager.Instance.playerProfile != null)
         {
-            foreach (string current in BackendManager.Instance.playerProfile.upgradeLevels.Keys)
+            foreach (string itemId in BackendManager.Instance.playerProfile.upgradeLevels.Keys)
             {
-                int level = BackendManager.Instance.playerProfile.upgradeLevels[current];
-                ICatalogItemDescriptor catalogItemDescriptor = CatalogItemConfiguration.Instance.GetCatalogItemDescriptor(current);
+                int level = BackendManager.Instance.playerProfile.upgradeLevels[itemId];
+                ICatalogItemDescriptor catalogItemDescriptor = CatalogItemConfiguration.Instance.GetCatalogItemDescriptor(itemId);
                 if (catalogItemDescriptor != null)
                 {
                     if (catalogItemDescriptor.EventType != GameplayEventControl.eEventTypes.Invalid)
@@ -130,18 +130,18 @@ public class GameplayEventControl : Singleton<GameplayEventControl>
                 }
             }
         }
-        foreach (GameplayEventControl.CustomEventConfig current2 in this.initialEventConfigs)
+        foreach (GameplayEventControl.CustomEventConfig initialConfig in this.initialEventConfigs)
         {
             // An upgrade entry of the same type is merged rather than added again; two upgrades of
             // one type would still leave two entries.
-            GameplayEventControl.CustomEventConfig customEventConfig = this.customEventChances.FirstOrDefault(m => m.eventType == current2.eventType);
+            GameplayEventControl.CustomEventConfig customEventConfig = this.customEventChances.FirstOrDefault(m => m.eventType == initialConfig.eventType);
             if (customEventConfig != null)
             {
-                customEventConfig.eventChance += current2.eventChance;
+                customEventConfig.eventChance += initialConfig.eventChance;
             }
             else
             {
-                this.customEventChances.Add(new GameplayEventControl.CustomEventConfig(current2.eventType, current2.eventChance));
+                this.customEventChances.Add(new GameplayEventControl.CustomEventConfig(initialConfig.eventType, initialConfig.eventChance));
             }
         }
         this.customEventChances = this.customEventChances.OrderBy(m => m.eventChance).ToList();
@@ -314,24 +314,24 @@ public class GameplayEventControl : Singleton<GameplayEventControl>
             // and passes when the roll is 50 or lower, about half the time.
             int rates = this.rnd.Next(1, 100);
             List<GameplayEventControl.CustomEventConfig> customConfigs = new List<CustomEventConfig>();
-            foreach (GameplayEventControl.CustomEventConfig current in this.customEventChances)
+            foreach (GameplayEventControl.CustomEventConfig eventConfig in this.customEventChances)
             {
-                float eventRate = current.eventChance * 100f;
+                float eventRate = eventConfig.eventChance * 100f;
                 if (eventRate >= rates)
                 {
                     // A type already waiting in the queue is skipped, so each special type appears
                     // at most once in it.
-                    bool isContains = this.gameplayEvents.Any(m => m.eventType == current.eventType);
+                    bool isContains = this.gameplayEvents.Any(m => m.eventType == eventConfig.eventType);
                     if (!isContains)
                     {
                         // No second coin drop while a coin is still on the grid.
-                        if ((current.eventType == GameplayEventControl.eEventTypes.CoinDrop) && 
+                        if ((eventConfig.eventType == GameplayEventControl.eEventTypes.CoinDrop) && 
                             GameplayControl.Instance.spawnedCoinInstnce != null)
                         {
                             continue;
                         }
 
-                        customConfigs.Add(current);
+                        customConfigs.Add(eventConfig);
                         
                     }
                 }
@@ -354,7 +354,6 @@ public class GameplayEventControl : Singleton<GameplayEventControl>
             return 0;
         }
         // A 4×5 grid would give 20 × 100 = 2000.
-        int num = GridControl.Instance.selectedGridConfig.rowCount * GridControl.Instance.selectedGridConfig.columnCount;
-        return num * 100;
+        return GridControl.Instance.selectedGridConfig.rowCount * GridControl.Instance.selectedGridConfig.columnCount * 100;
     }
 }

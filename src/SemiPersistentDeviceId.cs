@@ -73,8 +73,8 @@ public class SemiPersistentDeviceId
 	/// </summary>
 	public static void PreloadUserIdFromConfig()
 	{
-		DirectoryInfo levelDirectoryPath = new DirectoryInfo(string.Format("{0}/{1}",Application.streamingAssetsPath, applicationConfigFolderPath));
-		FileInfo[] fileInfo = levelDirectoryPath.GetFiles("*.*");
+		DirectoryInfo configDirectory = new DirectoryInfo(string.Format("{0}/{1}",Application.streamingAssetsPath, applicationConfigFolderPath));
+		FileInfo[] fileInfo = configDirectory.GetFiles("*.*");
 
 		for (int i = 0, max = fileInfo.Length; i < max; i++)
 		{

@@ -59,10 +59,10 @@ public class UpgradeShopItem : MonoBehaviour
 		yield return null;
         yield return new WaitForSecondsRealtime(delay);
 
-        Vector3 originalTransform = showTarget ?? transform.position;
-        showTarget = originalTransform;
-        transform.position = originalTransform + Vector3.right * 50;
-        LeanTween.move(gameObject, originalTransform, animationTime).setEase(animationCurve).setIgnoreTimeScale(true).setOnComplete(() => showTarget = null);
+        Vector3 originalPosition = showTarget ?? transform.position;
+        showTarget = originalPosition;
+        transform.position = originalPosition + Vector3.right * 50;
+        LeanTween.move(gameObject, originalPosition, animationTime).setEase(animationCurve).setIgnoreTimeScale(true).setOnComplete(() => showTarget = null);
         LeanTween.value(gameObject, 0, 1, animationTime).setEase(LeanTweenType.easeInCubic).
             setOnUpdate(val =>
             {
