@@ -1,4 +1,4 @@
-// Jobs 1-4: start-up, login and profile, main menu, Google Play sign-in.
+// Start-up, login and profile, main menu, Google Play sign-in.
 using System;
 using GameSparks.Api.Responses;
 using GooglePlayGames;

@@ -1,4 +1,4 @@
-// Jobs 5-10: a round, pause, no more moves, end of round, the clear-all power-up, the tutorial.
+// A round, pause, no more moves, end of round, the clear-all power-up, the tutorial.
 using System.Linq;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// The rules the jobs rest on: matching, endings, events, levels, buying limits, saves, backend errors, leaderboard, tags, offline.
+// The rules the game rests on: matching, endings, events, levels, buying limits, saves, backend errors, leaderboard, tags, offline.
 using System;
 using System.IO;
 using System.Linq;

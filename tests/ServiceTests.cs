@@ -1,4 +1,4 @@
-// Jobs 16, 17, 19, 20: rewarded video, music and sounds, title data, utilities.
+// Rewarded video, music and sounds, title data, utilities.
 using System.IO;
 using System.Linq;
 using GameSparks.Core;

@@ -1,4 +1,4 @@
-// Jobs 11-15 and 18: the shop's characters, upgrades and currencies, the leaderboard, the profile, a store purchase.
+// The shop's characters, upgrades and currencies, the leaderboard, the profile, a store purchase.
 using System.Linq;
 using UnityEngine.Purchasing;
 using Xunit;
