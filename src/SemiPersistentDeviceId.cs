@@ -92,7 +92,7 @@ public class SemiPersistentDeviceId
 		if (playerFile.Name.Contains("meta"))
 			yield break;
 
-		string wwwConfigFilePath = "file://" + playerFile.FullName.ToString();
+		string wwwConfigFilePath = "file://" + playerFile.FullName;
 
 		WWW www = new WWW(wwwConfigFilePath);
 		yield return www;
