@@ -125,17 +125,17 @@ public class BackendManager : ZalvovexUtils.Singleton<BackendManager>
 
     private void OnPurchaseFinishedHandler(PurchaseEventArgs result)
     {
+        var recipt = string.Empty;
         var purchaseData = string.Empty;
-        var signature = string.Empty;
-        PurchaseManager.Instance.ValidateRecipt(result.purchasedProduct.receipt, out purchaseData, out signature);
+        PurchaseManager.Instance.ValidateRecipt(result.purchasedProduct.receipt, out recipt, out purchaseData);
 
-        if (string.IsNullOrEmpty(purchaseData) || string.IsNullOrEmpty(signature))
+        if (string.IsNullOrEmpty(recipt) || string.IsNullOrEmpty(purchaseData))
         {
             Debug.LogError("Invalid purchase: " + result.purchasedProduct.definition.id);
             return;
         }
 
-        catalogManager.BuyPlatformItem(result.purchasedProduct.definition.id, purchaseData, signature);
+        catalogManager.BuyPlatformItem(result.purchasedProduct.definition.id, recipt, purchaseData);
     }
 
     private void OnPurchaseFailedHandler(string productId, PurchaseFailureReason failureReason)
